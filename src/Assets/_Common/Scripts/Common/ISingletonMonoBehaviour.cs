@@ -1,0 +1,5 @@
+internal interface ISingletonMonoBehaviour
+{
+    // Properties
+    bool isSingletonObject { get; }
+}

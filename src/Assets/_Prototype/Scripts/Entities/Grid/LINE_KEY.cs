@@ -1,0 +1,12 @@
+public enum LINE_KEY
+{
+    A,
+
+    B,
+
+    C,
+
+    D,
+
+    E
+}

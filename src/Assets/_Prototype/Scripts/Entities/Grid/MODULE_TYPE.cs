@@ -1,0 +1,10 @@
+public enum MODULE_TYPE
+{
+    HALL,
+    CORRIDOR,
+    CORNER,
+    BIFURCATION,
+    REGULAR_STAIRS,
+    MECHANICAL_STAIRS,
+    PLATFORM,
+}

@@ -1,0 +1,11 @@
+public enum STATION_TYPE
+{
+    L1_BASIC_00,
+    L1_BASIC_01,
+    L1_BASIC_02,
+    L2_BASIC_00,
+    L2_BASIC_01,
+    L2_DOUBLE_00,
+    L3_BASIC_00,
+    L3_BASIC_01
+}

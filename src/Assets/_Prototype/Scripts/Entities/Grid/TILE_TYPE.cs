@@ -1,0 +1,7 @@
+public enum TILE_TYPE
+{
+    BASE,
+    BORDER,
+    PLATFORM,
+    PLATFORM_BUMPS
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class InteractiveMapStation : MonoBehaviour {
+    public int Id;
+    public string StationName;
+}
