@@ -501,7 +501,7 @@ public class GameMgr : MonoBehaviour {
         Debug.Log("There was one EXPLORATION mission already played");
         if (r < 0.5f) {
           Debug.Log("New mission type: logic");
-          _currentObjectiveType = MISSION_TYPE.MOBILITY;
+          _currentObjectiveType = MISSION_TYPE.LOGIC;
         } else {
           Debug.Log("New mission type: mobility");
           _currentObjectiveType = MISSION_TYPE.MOBILITY;
@@ -557,6 +557,7 @@ public class GameMgr : MonoBehaviour {
       Debug.Log("Target st is :" + _targetStation.Name);
       _targetLine = MapMgr.Instance.Map.LinesList[1];
       _targetDirection = GameMgr.DIRECTION.NS;
+      SetMissionPath();
     } else {
       _currentStation = MapMgr.Instance.Map.LinesList[1].StationsList[0];
     }
@@ -568,11 +569,14 @@ public class GameMgr : MonoBehaviour {
     Debug.Log("* * * Starting Final Mission!* * *");
     _currentFinalMission.FM_STATE = FinalMission.STATE.START;
     _currentQuestStep = 0;
+    EnableInteractiveQuestItems();
   }
 
   private void GenerateFinalMission() {
     Debug.Log("No more objectives to generate, so it's time for Generating FINAL MISSION");
     _playingFinalMission = true;
+    _currentFinalMission = _finalMissionsList[Random.Range(0, _finalMissionsList.Count)];
+    StartFinalMission();
   }
 
   private void ShowQuestSteps() {
@@ -615,7 +619,7 @@ public class GameMgr : MonoBehaviour {
     GameObject gameObj;
 
     foreach (GameObject spot in GameObject.FindGameObjectsWithTag("QuestSpot")) {
-      if (spot.GetComponent<QuestSpot>().O_TYPE == QuestSpot.OBJECT_TYPE.ITEM
+      if (spot.GetComponent<QuestSpot>().O_TYPE == QuestSpot.OBJECT_TYPE.COSTUME
         && spot.GetComponent<QuestSpot>().IdList.Contains(_currentFinalMission.CostumeId)) {
         itemsPicked.Add(spot);
       } else if (spot.GetComponent<QuestSpot>().O_TYPE == QuestSpot.OBJECT_TYPE.DOOR

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Event;
 using System.Collections.Generic;
 using System;
 

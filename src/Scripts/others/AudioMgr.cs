@@ -34,21 +34,21 @@ public class AudioMgr : MonoBehaviour {
 
       public void _UpdateGlobalVolumen ()
       {
-            AudioController.SetGlobalVolume( OptionsMgr.Instance.GlobalVolumen * 0.1f );
+            AudioController.SetGlobalVolume( GameMgr.Instance.GamePrefs.GlobalVolume * 0.1f );
       }
 
       public void _UpdateEffectsVolumen ()
       {
-            AudioController.SetCategoryVolume( "SFX", OptionsMgr.Instance.EffectsVolumen * 0.1f );
+            AudioController.SetCategoryVolume( "SFX", GameMgr.Instance.GamePrefs.FXVolume * 0.1f );
       }
 
       public void _UpdateDialogVolumen ()
       {
-            AudioController.SetCategoryVolume( "Dialog", OptionsMgr.Instance.DialogVolumen * 0.1f );
+            AudioController.SetCategoryVolume( "Dialog", GameMgr.Instance.GamePrefs.DialogsVolume * 0.1f );
       }
 
       public void _UpdateMusicVolumen ()
       {
-            AudioController.SetCategoryVolume( "Music", OptionsMgr.Instance.MusicVolumen * 0.1f );
+            AudioController.SetCategoryVolume( "Music", GameMgr.Instance.GamePrefs.MusicVolume * 0.1f );
       }
 }

@@ -114,7 +114,7 @@ public class SecurityMan : MonoBehaviour {
 		_currentTime = 0f;
 		_state = STATE.WALK;
 		_animator.SetBool("Walk",true);
-		_agent.Move(_currentNode.transform.position);
+		_agent.SetDestination(_currentNode.transform.position);
 	}
 
 	public void LookAt(Transform trans) {

@@ -421,7 +421,7 @@ public class NPCBehaviour : MonoBehaviour {
         }
         switch (actionType)
         {
-            case InteractiveObj.ACTION_TYPE.CHAIR: ChangeState(NPCState.Sit); break;
+            case InteractiveObj.ACTION_TYPE.STATION_SIT: ChangeState(NPCState.Sit); break;
         }
     }
 

@@ -1,0 +1,118 @@
+using UnityEngine;
+
+public class GameCamera : MonoBehaviour {
+
+    public enum CAM_MODE
+    {
+        Follow,
+        Fixed_Free_Rot,
+        Fixed_No_Rot
+    }
+
+    [SerializeField]
+    private float _rotationSpeed;
+
+    private CAM_MODE _mode;
+    private bool _characterLoaded;
+    private Transform _pivot;
+    private Vector3 _followOffset;
+    private Quaternion _followRotation;
+
+    private bool _saved;
+    private Vector3 _savedPosition;
+    private Quaternion _savedRotation;
+    private Transform _savedParent;
+    private CAM_MODE _savedMode;
+
+    public bool CharacterLoaded
+    {
+        get { return _characterLoaded; }
+        set
+        {
+            _characterLoaded = value;
+            if (_characterLoaded)
+            {
+                _pivot = GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerController>().CameraPivot.transform;
+                _followOffset = transform.position - _pivot.position;
+                _followRotation = transform.rotation;
+            }
+        }
+    }
+
+    void Update()
+    {
+        switch (_mode)
+        {
+            case CAM_MODE.Follow:
+                if (_characterLoaded)
+                {
+                    transform.position = _pivot.position + _followOffset;
+                    transform.rotation = _followRotation;
+                }
+                break;
+            case CAM_MODE.Fixed_Free_Rot:
+                transform.rotation = Quaternion.Euler(transform.rotation.eulerAngles + new Vector3(-Input.GetAxis("Mouse Y"), Input.GetAxis("Mouse X"), 0f) * _rotationSpeed);
+                break;
+        }
+    }
+
+    public void SetParent(Transform parent)
+    {
+        transform.parent = parent;
+    }
+
+    public void SetCam(Transform anchor, CAM_MODE mode)
+    {
+        if (mode == CAM_MODE.Follow)
+        {
+            _saved = false;
+        }
+        else
+        {
+            SaveCam();
+        }
+        Debug.Log("Setting cam at " + anchor.name + " in mode " + mode);
+        transform.position = anchor.position;
+        transform.rotation = anchor.rotation;
+        _mode = mode;
+    }
+
+    public void SetObservingCam()
+    {
+        SaveCam();
+        _mode = CAM_MODE.Fixed_No_Rot;
+    }
+
+    public void SetTrainCam()
+    {
+        SaveCam();
+        _mode = CAM_MODE.Fixed_Free_Rot;
+    }
+
+    public void RecoverCam()
+    {
+        if (!_saved)
+        {
+            return;
+        }
+        Debug.Log("Recovering cam");
+        transform.parent = _savedParent;
+        transform.position = _savedPosition;
+        transform.rotation = _savedRotation;
+        _mode = _savedMode;
+        _saved = false;
+    }
+
+    void SaveCam()
+    {
+        if (_saved)
+        {
+            return;
+        }
+        _savedPosition = transform.position;
+        _savedRotation = transform.rotation;
+        _savedParent = transform.parent;
+        _savedMode = _mode;
+        _saved = true;
+    }
+}
