@@ -7,8 +7,6 @@ namespace UnityEngine.EventSystems
 
     public class EventSystem : UIBehaviour
     {
-        internal static GameObject pendingSelected;
-
         private GameObject _currentSelected;
 
         public static EventSystem current { get; set; }
@@ -31,11 +29,6 @@ namespace UnityEngine.EventSystems
         void OnEnable()
         {
             current = this;
-            if (pendingSelected != null)
-            {
-                _currentSelected = pendingSelected;
-                pendingSelected = null;
-            }
         }
 
         void OnDisable()

@@ -24,8 +24,6 @@ namespace UnityEngine.UI
         {
             if (EventSystem.current != null)
                 EventSystem.current.SetSelectedGameObject(gameObject);
-            else
-                EventSystem.pendingSelected = gameObject;
         }
     }
 
