@@ -19,9 +19,9 @@ public class GameCamera : MonoBehaviour {
     private Quaternion _followRotation;
 
     private bool _saved;
+    private Transform _savedParent;
     private Vector3 _savedPosition;
     private Quaternion _savedRotation;
-    private Transform _savedParent;
     private CAM_MODE _savedMode;
 
     public bool CharacterLoaded
@@ -39,7 +39,7 @@ public class GameCamera : MonoBehaviour {
         }
     }
 
-    void Update()
+    void LateUpdate()
     {
         switch (_mode)
         {
@@ -63,17 +63,13 @@ public class GameCamera : MonoBehaviour {
 
     public void SetCam(Transform anchor, CAM_MODE mode)
     {
-        if (mode == CAM_MODE.Follow)
-        {
-            _saved = false;
-        }
-        else
+        Debug.Log("Setting cam at " + anchor.name + " in mode " + mode);
+        if (mode != CAM_MODE.Follow)
         {
             SaveCam();
+            transform.position = anchor.position;
+            transform.rotation = anchor.rotation;
         }
-        Debug.Log("Setting cam at " + anchor.name + " in mode " + mode);
-        transform.position = anchor.position;
-        transform.rotation = anchor.rotation;
         _mode = mode;
     }
 
@@ -97,21 +93,21 @@ public class GameCamera : MonoBehaviour {
         }
         Debug.Log("Recovering cam");
         transform.parent = _savedParent;
-        transform.position = _savedPosition;
-        transform.rotation = _savedRotation;
+        transform.localPosition = _savedPosition;
+        transform.localRotation = _savedRotation;
         _mode = _savedMode;
         _saved = false;
     }
 
-    void SaveCam()
+    private void SaveCam()
     {
         if (_saved)
         {
             return;
         }
-        _savedPosition = transform.position;
-        _savedRotation = transform.rotation;
         _savedParent = transform.parent;
+        _savedPosition = transform.localPosition;
+        _savedRotation = transform.localRotation;
         _savedMode = _mode;
         _saved = true;
     }

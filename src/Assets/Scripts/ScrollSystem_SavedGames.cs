@@ -49,7 +49,7 @@ public class ScrollSystem_SavedGames : MonoBehaviour {
 				}
 			}
 
-			if (aux.Games != null) 
+			if (aux.Games.Count > 0) 
 			{
                 _elementNumber = aux.Games.Count;
 

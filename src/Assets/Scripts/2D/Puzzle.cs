@@ -92,6 +92,7 @@ public class Puzzle : MonoBehaviour
         else
         {
             _currentPiece.transform.position = _lastPos;
+            _currentPiece = null;
         }
 
 

@@ -9,6 +9,7 @@ public class GenericProp : MonoBehaviour {
 		PropManager.PropPoolEntry entry = PropManager.Instance.PropPoolStack.Find(p => p.Key == _propType);
 		GameObject prop = entry.ObjectPool[entry.TopIndex];
 		entry.TopIndex++;
+		prop.transform.parent = GetComponentInParent<StationModule>().SpawnedProps_root.transform;
 		prop.transform.position = transform.position;
 		prop.transform.rotation = transform.rotation;
 		prop.SetActive(true);
