@@ -43,7 +43,10 @@ public class NPCMgr : MonoBehaviour {
 
     void Awake()
     {
-        Instance = this;
+        if (Instance == null)
+        {
+            Instance = this;
+        }
         DontDestroyOnLoad(gameObject);
         _pool = new List<NPCBehaviour>(GetComponentsInChildren<NPCBehaviour>(true));
         _activeNpcs = new List<NPCBehaviour>();
@@ -85,11 +88,16 @@ public class NPCMgr : MonoBehaviour {
 
     public void RespawnNPCS()
     {
-        foreach (NPCBehaviour npc in _activeNpcs)
+        for (int i = 0; i < _pool.Count; i++)
         {
-            npc.gameObject.SetActive(false);
-            PlaceAtSpawnPoint(npc);
-            npc.gameObject.SetActive(true);
+            _pool[i] = Renew(_pool[i]);
+        }
+        for (int i = 0; i < _activeNpcs.Count; i++)
+        {
+            _activeNpcs[i] = Renew(_activeNpcs[i]);
+            PlaceAtSpawnPoint(_activeNpcs[i]);
+            _activeNpcs[i].Group = NPCBehaviour.NPCGROUP.LEVEL;
+            _activeNpcs[i].gameObject.SetActive(true);
         }
     }
 
@@ -123,6 +131,17 @@ public class NPCMgr : MonoBehaviour {
         npc.Group = NPCBehaviour.NPCGROUP.LEVEL;
         npc.gameObject.SetActive(true);
         _activeNpcs.Add(npc);
+    }
+
+    // A fresh copy finds the new level's destination points: an NPC keeps the ones of the level where it was first enabled
+    NPCBehaviour Renew(NPCBehaviour npc)
+    {
+        npc.gameObject.SetActive(false);
+        GameObject copy = (GameObject)Instantiate(npc.gameObject);
+        copy.name = npc.name;
+        copy.transform.parent = transform;
+        Destroy(npc.gameObject);
+        return copy.GetComponent<NPCBehaviour>();
     }
 
     void PlaceAtSpawnPoint(NPCBehaviour npc)
