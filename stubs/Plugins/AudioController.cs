@@ -4,15 +4,9 @@ using UnityEngine;
 
 public static class AudioController
 {
-    private static readonly Dictionary<string, float> _clipLengths = new Dictionary<string, float>();
     private static readonly Dictionary<string, float> _categoryVolumes = new Dictionary<string, float>();
     private static float _globalVolume = 1f;
     private static AudioObject _music;
-
-    public static void RegisterClip(string audioID, float length)
-    {
-        _clipLengths[audioID] = length;
-    }
 
     public static AudioObject Play(string audioID)
     {
@@ -95,9 +89,8 @@ public static class AudioController
             go.transform.parent = parentObj;
         }
         AudioObject audio = go.AddComponent<AudioObject>();
-        float length;
         audio.audioID = audioID;
-        audio.clipLength = _clipLengths.TryGetValue(audioID, out length) ? length : 2f;
+        audio.clipLength = 2f;
         audio.endTime = Time.time + Mathf.Max(0f, delay) + audio.clipLength;
         return audio;
     }

@@ -6,7 +6,7 @@ public class iTween : MonoBehaviour
 {
     public enum EaseType { easeInSine, easeInCirc, easeInOutCirc, easeOutBack, easeInOutBack, easeOutElastic }
 
-    public enum LoopType { none, loop, pingPong }
+    public enum LoopType { none, pingPong }
 
     private enum Kind { Move, Rotate, ScaleAdd, ScaleFrom }
 

@@ -44,8 +44,6 @@ namespace UnityEngine
 
         public void SetInteger(string name, int value) { Params.Ints[name] = value; }
 
-        public int GetInteger(string name) { int value; Params.Ints.TryGetValue(name, out value); return value; }
-
         public void Play(string stateName) { CurrentState = stateName; }
 
         public void Rebind()

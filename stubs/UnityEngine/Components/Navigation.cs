@@ -11,8 +11,6 @@ namespace UnityEngine
         public bool updateRotation { get; set; } = true;
         public bool isStopped { get; set; }
         public Vector3 velocity { get; private set; }
-        public bool hasPath { get { return _hasPath; } }
-        public bool pathPending { get { return false; } }
 
         public Vector3 destination
         {
@@ -49,23 +47,6 @@ namespace UnityEngine
         public void Resume()
         {
             isStopped = false;
-        }
-
-        public void ResetPath()
-        {
-            _hasPath = false;
-        }
-
-        public bool Warp(Vector3 newPosition)
-        {
-            transform.position = newPosition;
-            _hasPath = false;
-            return true;
-        }
-
-        public void Move(Vector3 offset)
-        {
-            transform.position += offset;
         }
 
         void Update()

@@ -73,25 +73,15 @@ namespace UnityEngine
         }
     }
 
-    public class Rigidbody : Component
-    {
-    }
-
     public enum CollisionFlags
     {
         None = 0,
-        Sides = 1,
-        CollidedSides = 1,
-        Above = 2,
-        CollidedAbove = 2,
-        Below = 4,
         CollidedBelow = 4
     }
 
     public class CharacterController : Collider
     {
         public CollisionFlags collisionFlags { get; private set; }
-        public bool isGrounded { get { return true; } }
 
         public CollisionFlags Move(Vector3 motion)
         {
@@ -108,7 +98,6 @@ namespace UnityEngine
         public float distance { get; set; }
         public Collider collider { get; internal set; }
         public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.GetComponentInParent<Rigidbody>() : null; } }
     }
 
     public static class Physics

@@ -14,8 +14,6 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
 
         public void Play() { isPlaying = true; }
-
-        public void Stop() { isPlaying = false; }
     }
 
     public class Sprite : Object
@@ -46,8 +44,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         private Material _material;
-
-        public bool enabled { get; set; } = true;
 
         public Material sharedMaterial
         {
@@ -91,7 +87,6 @@ namespace UnityEngine
     public class TextMesh : Component
     {
         public string text { get; set; }
-        public Color color { get; set; } = Color.white;
     }
 
     public class ParticleSystem : Component

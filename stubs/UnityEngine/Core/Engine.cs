@@ -117,13 +117,6 @@ namespace UnityEngine
             if (h != null && h.Param == null) Run(target, h, null);
         }
 
-        internal static object CallByName(object target, string name)
-        {
-            Handler h = FindMethod(target.GetType(), name, null, false);
-            if (h == null || h.Param != null) throw new MissingMethodException(target.GetType().Name, name);
-            return h.Method.Invoke(target, NoArgs);
-        }
-
         internal static bool Send(GameObject go, string name, object value)
         {
             if (!go.activeInHierarchy) return false;

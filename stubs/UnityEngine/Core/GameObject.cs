@@ -12,8 +12,6 @@ namespace UnityEngine
         internal bool _isAsset;
         internal bool _keep;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -150,18 +148,7 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool found = false;
-            foreach (Transform t in GetComponentsInChildren<Transform>())
-                found |= Engine.Send(t.gameObject, methodName, value);
-            if (!found && options == SendMessageOptions.RequireReceiver && activeInHierarchy)
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-        }
-
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
-        public Collider collider { get { return GetComponent<Collider>(); } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
 
         public static GameObject Find(string name)
         {

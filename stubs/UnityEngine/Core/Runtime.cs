@@ -21,7 +21,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public TextAsset() { bytes = new byte[0]; }
-        public TextAsset(string text) { bytes = Encoding.UTF8.GetBytes(text); }
 
         public byte[] bytes { get; internal set; }
         public string text { get { return Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF'); } }
@@ -31,8 +30,6 @@ namespace UnityEngine
     {
         public static Object Load(string path) { return Load(path, typeof(Object)); }
 
-        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
-
         public static Object Load(string path, Type systemTypeInstance)
         {
             Object[] all = Find(path, systemTypeInstance, false);
@@ -40,14 +37,6 @@ namespace UnityEngine
         }
 
         public static Object[] LoadAll(string path) { return Find(path, typeof(Object), true); }
-
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            Object[] all = Find(path, typeof(T), true);
-            T[] result = new T[all.Length];
-            Array.Copy(all, result, all.Length);
-            return result;
-        }
 
         static Object[] Find(string path, Type type, bool all)
         {
@@ -87,7 +76,6 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float time { get { return (float)Engine.TimeD; } }
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
     }
 
     public static class Screen
@@ -117,7 +105,6 @@ namespace UnityEngine
         }
 
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
     }
 
     public class YieldInstruction { }
@@ -144,13 +131,9 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { _seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
-    public enum Space { World, Self }
+    public enum Space { Self }
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }

@@ -87,8 +87,6 @@ namespace UnityEngine
             return new Vector3(p.x / _localScale.x, p.y / _localScale.y, p.z / _localScale.z);
         }
 
-        public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-
         public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) { ApplyRotation(Quaternion.Euler(eulers), relativeTo); }
 
         public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) { ApplyRotation(Quaternion.AngleAxis(angle, axis), relativeTo); }
@@ -97,11 +95,6 @@ namespace UnityEngine
         {
             if (relativeTo == Space.Self) _localRotation = _localRotation * q;
             else rotation = q * rotation;
-        }
-
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self)
-        {
-            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
         }
 
         public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
@@ -130,18 +123,6 @@ namespace UnityEngine
 
         public Transform FindChild(string name) { return Find(name); }
 
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; t != null; t = t._parent)
-                if (t == parent) return true;
-            return false;
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform child in _children.ToArray()) child.parent = null;
-        }
-
         public int GetSiblingIndex() { return _parent == null ? 0 : _parent._children.IndexOf(this); }
 
         public void SetSiblingIndex(int index)
@@ -159,7 +140,7 @@ namespace UnityEngine
 
     public partial class RectTransform : Transform
     {
-        public enum Axis { Horizontal, Vertical }
+        public enum Axis { Horizontal }
 
         internal Vector2 _sizeDelta = new Vector2(100f, 100f);
         internal Vector2 _anchorMin = new Vector2(0.5f, 0.5f);
@@ -171,7 +152,6 @@ namespace UnityEngine
         public Vector2 sizeDelta { get { return _sizeDelta; } set { _sizeDelta = value; } }
         public Vector2 anchorMin { get { return _anchorMin; } set { _anchorMin = value; } }
         public Vector2 anchorMax { get { return _anchorMax; } set { _anchorMax = value; } }
-        public Vector2 pivot { get { return _pivot; } set { _pivot = value; } }
 
         public Vector2 anchoredPosition
         {

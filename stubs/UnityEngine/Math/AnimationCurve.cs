@@ -24,16 +24,12 @@ namespace UnityEngine
 
         public float time { get { return _time; } set { _time = value; } }
         public float value { get { return _value; } set { _value = value; } }
-        public float inTangent { get { return _inTangent; } set { _inTangent = value; } }
-        public float outTangent { get { return _outTangent; } set { _outTangent = value; } }
     }
 
     [Serializable]
     public class AnimationCurve
     {
         private List<Keyframe> _keys = new List<Keyframe>();
-
-        public AnimationCurve() { }
 
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
@@ -46,36 +42,6 @@ namespace UnityEngine
                 _keys.Sort((a, b) => a.time.CompareTo(b.time));
             }
         }
-
-        public int length { get { return _keys.Count; } }
-
-        public Keyframe this[int index] { get { return _keys[index]; } }
-
-        public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-
-        public int AddKey(Keyframe key)
-        {
-            for (int i = 0; i < _keys.Count; i++)
-            {
-                if (_keys[i].time == key.time)
-                    return -1;
-                if (_keys[i].time > key.time)
-                {
-                    _keys.Insert(i, key);
-                    return i;
-                }
-            }
-            _keys.Add(key);
-            return _keys.Count - 1;
-        }
-
-        public int MoveKey(int index, Keyframe key)
-        {
-            _keys.RemoveAt(index);
-            return AddKey(key);
-        }
-
-        public void RemoveKey(int index) { _keys.RemoveAt(index); }
 
         public float Evaluate(float time)
         {
@@ -99,11 +65,6 @@ namespace UnityEngine
         {
             float slope = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
         }
     }
 }

@@ -6,8 +6,6 @@ namespace UnityEngine
     [Serializable]
     public struct LayerMask
     {
-        private static readonly string[] _layerNames = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-
         private int _mask;
 
         public int value { get { return _mask; } set { _mask = value; } }
@@ -18,30 +16,6 @@ namespace UnityEngine
         {
             LayerMask mask = new LayerMask();
             mask._mask = intVal;
-            return mask;
-        }
-
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < _layerNames.Length ? _layerNames[layer] : "";
-        }
-
-        public static int NameToLayer(string layerName)
-        {
-            if (string.IsNullOrEmpty(layerName))
-                return -1;
-            return Array.IndexOf(_layerNames, layerName);
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string name in layerNames)
-            {
-                int layer = NameToLayer(name);
-                if (layer != -1)
-                    mask |= 1 << layer;
-            }
             return mask;
         }
     }

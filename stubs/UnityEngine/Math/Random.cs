@@ -21,47 +21,5 @@ namespace UnityEngine
         }
 
         public static float RandomRange(float min, float max) { return Range(min, max); }
-        public static int RandomRange(int min, int max) { return Range(min, max); }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                Vector2 p;
-                do
-                {
-                    p = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
-                } while (p.sqrMagnitude > 1f);
-                return p;
-            }
-        }
-
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                Vector3 p;
-                do
-                {
-                    p = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-                } while (p.sqrMagnitude > 1f);
-                return p;
-            }
-        }
-
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                Vector3 p;
-                do
-                {
-                    p = insideUnitSphere;
-                } while (p.sqrMagnitude < 1e-6f);
-                return p.normalized;
-            }
-        }
-
-        public static Quaternion rotation { get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); } }
     }
 }

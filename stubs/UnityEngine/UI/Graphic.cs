@@ -14,11 +14,6 @@ namespace UnityEngine.UI
             set { m_Color = value; }
         }
 
-        public RectTransform rectTransform
-        {
-            get { return transform as RectTransform; }
-        }
-
         public Canvas canvas
         {
             get { return GetComponentInParent<Canvas>(); }

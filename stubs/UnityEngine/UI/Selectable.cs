@@ -15,11 +15,6 @@ namespace UnityEngine.UI
             set { m_Interactable = value; }
         }
 
-        public bool IsInteractable()
-        {
-            return m_Interactable;
-        }
-
         public void Select()
         {
             if (EventSystem.current != null)
@@ -120,16 +115,10 @@ namespace UnityEngine.UI
         {
         }
 
-        [System.Serializable]
-        public class SubmitEvent : UnityEvent<string>
-        {
-        }
-
         [SerializeField]
         private string m_Text = string.Empty;
 
         public OnChangeEvent onValueChanged = new OnChangeEvent();
-        public SubmitEvent onEndEdit = new SubmitEvent();
 
         public string text
         {

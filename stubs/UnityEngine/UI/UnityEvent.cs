@@ -32,11 +32,6 @@ namespace UnityEngine.Events
             Calls.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            Calls.RemoveAll(c => c.Equals(call));
-        }
-
         public void Invoke()
         {
             foreach (UnityAction call in Calls.ToArray())
@@ -50,11 +45,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             Calls.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            Calls.RemoveAll(c => c.Equals(call));
         }
 
         public void Invoke(T0 arg0)

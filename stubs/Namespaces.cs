@@ -1,1 +1,0 @@
-namespace UnityEngine { } namespace UnityEngine.UI { } namespace UnityEngine.Events { } namespace UnityEngine.EventSystems { } namespace UnityEngine.Serialization { }
