@@ -246,7 +246,7 @@ public class TrainTests : GameTest
         Near(V(1100, 80, 0), _ticket.transform.position);
         Tap();
         Drag(_ticket, S.InProgress, 10, 20);
-        Near(V(650, 380, 0), _ticket.transform.position);
+        Near(V(1110, 100, 0), _ticket.transform.position);
         Drag(_ticket, S.Ended);
         Near(V(1100, 80, 0), _ticket.transform.position);
         Assert.False(UIHelper.Instance.TicketPressed);

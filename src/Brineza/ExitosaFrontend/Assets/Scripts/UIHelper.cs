@@ -810,7 +810,7 @@ public class UIHelper : MonoBehaviour
 			case GestureRecognitionState.InProgress:
 				
 				
-				_ticket.transform.position =  new Vector2( transform.position.x + gesture.DeltaMove.x, transform.position.y + gesture.DeltaMove.y);
+				_ticket.transform.position =  new Vector2( _ticket.transform.position.x + gesture.DeltaMove.x, _ticket.transform.position.y + gesture.DeltaMove.y);
 
 				break;
 			case GestureRecognitionState.Ended:
