@@ -107,8 +107,7 @@ public class CrowdTests : GameTest
             PatrolNode node = Point("PatrolNode", 60, 0).AddComponent<PatrolNode>();
             node.node = node.transform;
         });
-        Set(Build<GameMgr>("GameMgr", "_expMissionFileName", "Missions/exploration_missions", "_mobMissionFileName", "Missions/mobility_missions",
-            "_logMissionFileName", "Missions/logic_missions"), "_baseLevelLoaded", true);
+        Set(BuildGameMgr(), "_baseLevelLoaded", true);
         EngineHost.LoadScene(5);
         active = Shown(mgr);
         Assert.Equal(3, active.Length);

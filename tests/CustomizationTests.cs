@@ -18,8 +18,7 @@ public class CustomizationTests : GameTest
     void Menu()
     {
         Build<DataMgr>("DataMgr");
-        Build<GameMgr>("GameMgr", "_expMissionFileName", "Missions/exploration_missions",
-            "_mobMissionFileName", "Missions/mobility_missions", "_logMissionFileName", "Missions/logic_missions");
+        BuildGameMgr();
         GameMgr.Instance.CurrentPlayer = new Player { Id = "ana", Name = "Ana García" };
     }
 

@@ -11,9 +11,7 @@ public class MapTests : GameTest
 {
     static GameMgr Game()
     {
-        GameMgr g = Build<GameMgr>("GameMgr", "_expMissionFileName", "Missions/exploration_missions",
-            "_mobMissionFileName", "Missions/mobility_missions", "_logMissionFileName", "Missions/logic_missions",
-            "_initMissionDelayToShowText", 1000f, "_missionList", new List<Mission> { new Mission { Id = 1, Type = GameMgr.MISSION_TYPE.EXPLORATION } });
+        GameMgr g = BuildGameMgr("_initMissionDelayToShowText", 1000f, "_missionList", new List<Mission> { new Mission { Id = 1, Type = GameMgr.MISSION_TYPE.EXPLORATION } });
         g.gameObject.AddComponent<ScreenRaycaster>();
         Build<MapMgr>("MapMgr");
         return g;

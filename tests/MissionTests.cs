@@ -30,9 +30,8 @@ public class MissionTests : GameTest
         p.tag = "Player";
         p.AddComponent<PlayerController>().enabled = false;
         player = p.GetComponent<Collider>();
-        gm = Build<GameMgr>("GameMgr", "_missionList", new List<Mission> { M(1, T.EXPLORATION), M(1, T.LOGIC), M(1, T.MOBILITY) },
-            "_finalMissionsList", new List<FinalMission> { new FinalMission { CostumeId = 1 } }, "_initMissionDelayToShowText", Delay,
-            "_expMissionFileName", "Missions/exploration_missions", "_mobMissionFileName", "Missions/mobility_missions", "_logMissionFileName", "Missions/logic_missions");
+        gm = BuildGameMgr("_missionList", new List<Mission> { M(1, T.EXPLORATION), M(1, T.LOGIC), M(1, T.MOBILITY) },
+            "_finalMissionsList", new List<FinalMission> { new FinalMission { CostumeId = 1 } }, "_initMissionDelayToShowText", Delay);
         gm.CurrentStation = MapMgr.Instance.Map.LinesList[1].StationsList[0];
         panel = new GameObject("TextPanel");
         panel.SetActive(false);

@@ -51,8 +51,7 @@ public class PlayerTests : GameTest
     void Scene()
     {
         Build<EventSystem>("EventSystem");
-        Build<GameMgr>("GameMgr", "_expMissionFileName", "Missions/exploration_missions",
-            "_mobMissionFileName", "Missions/mobility_missions", "_logMissionFileName", "Missions/logic_missions");
+        BuildGameMgr();
         Box(At("Floor", V(0f, -0.5f, 0f)), FloorLayer, V(200f, 1f, 200f));
         GameObject cam = Child(new GameObject("CameraRig"), "GameCamera", "GameCamera");
         cam.transform.position = V(0f, 100f, 0f);

@@ -14,8 +14,7 @@ public class PlayersTests : GameTest
     {
         EngineHost.RegisterScene(2, "Sc_CharacterCustomization", () => new GameObject("CustomizationScene"));
         Build<DataMgr>("DataMgr");
-        Build<GameMgr>("GameMgr", "_expMissionFileName", "Missions/exploration_missions",
-            "_mobMissionFileName", "Missions/mobility_missions", "_logMissionFileName", "Missions/logic_missions");
+        BuildGameMgr();
     }
 
     static InputField Field(string text)

@@ -16,8 +16,7 @@ public class PreferencesTests : GameTest
 
     void Game()
     {
-        Build<GameMgr>("GameMgr", "_expMissionFileName", "Missions/exploration_missions",
-            "_mobMissionFileName", "Missions/mobility_missions", "_logMissionFileName", "Missions/logic_missions");
+        BuildGameMgr();
     }
 
     static Slider[] Sliders()

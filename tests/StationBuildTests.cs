@@ -17,8 +17,7 @@ public class StationBuildTests : GameTest
 
     static void Station()
     {
-        GameMgr gm = Build<GameMgr>("GameMgr", "_expMissionFileName", "Missions/exploration_missions",
-            "_mobMissionFileName", "Missions/mobility_missions", "_logMissionFileName", "Missions/logic_missions");
+        GameMgr gm = BuildGameMgr();
         gm.tag = "GameMgr";
         gm.CurrentStation = new Station { Id = 21, Name = "Goya" };
         gm.CurrentLine = new Line { Id = 1 };

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -34,6 +35,12 @@ public abstract class GameTest : IDisposable
         Set(c, fields);
         go.SetActive(true);
         return c;
+    }
+
+    protected static GameMgr BuildGameMgr(params object[] fields)
+    {
+        object[] files = { "_expMissionFileName", "Missions/exploration_missions", "_mobMissionFileName", "Missions/mobility_missions", "_logMissionFileName", "Missions/logic_missions" };
+        return Build<GameMgr>("GameMgr", files.Concat(fields).ToArray());
     }
 
     protected static void Set(object target, params object[] fields)

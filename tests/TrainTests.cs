@@ -25,8 +25,7 @@ public class TrainTests : GameTest
 
     void Station(GameMgr.MISSION_TYPE type = GameMgr.MISSION_TYPE.MOBILITY)
     {
-        Build<GameMgr>("GameMgr", "_expMissionFileName", "Missions/exploration_missions", "_mobMissionFileName", "Missions/mobility_missions",
-            "_logMissionFileName", "Missions/logic_missions", "_minTicketDrag", 50f, "_currentMission", Mission(type));
+        BuildGameMgr("_minTicketDrag", 50f, "_currentMission", Mission(type));
         _ticket = new GameObject("Ticket");
         _ticket.AddComponent<Button>();
         _ticket.transform.position = V(1100, 80, 0);
