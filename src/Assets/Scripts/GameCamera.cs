@@ -19,6 +19,7 @@ public class GameCamera : MonoBehaviour {
     private Quaternion _followRotation;
 
     private bool _saved;
+    private Transform _lastParent;
     private Transform _savedParent;
     private Vector3 _savedPosition;
     private Quaternion _savedRotation;
@@ -39,8 +40,17 @@ public class GameCamera : MonoBehaviour {
         }
     }
 
+    void Awake()
+    {
+        _lastParent = transform.parent;
+    }
+
     void LateUpdate()
     {
+        if (!_saved)
+        {
+            _lastParent = transform.parent;
+        }
         switch (_mode)
         {
             case CAM_MODE.Follow:
@@ -105,9 +115,13 @@ public class GameCamera : MonoBehaviour {
         {
             return;
         }
-        _savedParent = transform.parent;
+        // The parent the camera had in the last frame, as an observed object sets the camera's parent before calling SetCam
+        Transform current = transform.parent;
+        _savedParent = _lastParent;
+        transform.parent = _savedParent;
         _savedPosition = transform.localPosition;
         _savedRotation = transform.localRotation;
+        transform.parent = current;
         _savedMode = _mode;
         _saved = true;
     }

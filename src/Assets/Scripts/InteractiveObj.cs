@@ -117,6 +117,9 @@ public class InteractiveObj : MonoBehaviour {
       {
             if ( _isLooking && Input.GetMouseButton( 0 ) )
             {
+                  _isLooking = false;
+                  _playerCam.GetComponent<GameCamera>().RecoverCam();
+                  _playerC.Lock( false );
             }
             else if ( _sat && Input.GetMouseButton( 0 ) )
             {
@@ -213,7 +216,6 @@ public class InteractiveObj : MonoBehaviour {
                                     break;
 
                               case ACTION_TYPE.TRAIN_SIT:
-                                    _isLooking = true;
                                     _sitting = true;
                                     _playerC.Sit( true );                                                                                      // Sit and look the window
                                     GetComponent<Collider>().enabled = false;

@@ -1,4 +1,6 @@
-// Plain stand-in for the Unity engine (UnityEngine): colliders, rigidbody, character controller and ray casts (3D against BoxColliders, 2D against PolygonCollider2D rectangles). Not Unity's code; written from how src/ calls it.
+// Plain stand-in for the Unity engine (UnityEngine): colliders, rigidbody, character controller, ray casts (3D against BoxColliders, 2D against PolygonCollider2D rectangles) and trigger messages. Not Unity's code; written from how src/ calls it.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public class Collider : Component
@@ -138,6 +140,114 @@ namespace UnityEngine
                 }
             }
             return found;
+        }
+
+        internal static HashSet<KeyValuePair<Collider, Collider>> Touching = new HashSet<KeyValuePair<Collider, Collider>>();
+
+        // The physics step's trigger messages: a trigger and a moving body (a CharacterController, or an object moved by a NavMeshAgent)
+        // whose shapes overlap get OnTriggerEnter in the first frame, OnTriggerStay in the later ones and OnTriggerExit when they part.
+        internal static void SendTriggers()
+        {
+            List<Collider> all = new List<Collider>();
+            foreach (GameObject go in Engine.AllGameObjects)
+                if (go.activeInHierarchy)
+                    foreach (Collider c in go.GetComponents<Collider>())
+                        if (c.enabled) all.Add(c);
+            HashSet<KeyValuePair<Collider, Collider>> now = new HashSet<KeyValuePair<Collider, Collider>>();
+            for (int i = 0; i < all.Count; i++)
+                for (int j = i + 1; j < all.Count; j++)
+                {
+                    Collider a = all[i], b = all[j];
+                    if (a.gameObject != b.gameObject && (a.isTrigger || b.isTrigger) && (IsBody(a) || IsBody(b)) && Overlap(a, b))
+                        now.Add(a.GetInstanceID() < b.GetInstanceID() ? new KeyValuePair<Collider, Collider>(a, b) : new KeyValuePair<Collider, Collider>(b, a));
+                }
+            HashSet<KeyValuePair<Collider, Collider>> before = Touching;
+            Touching = now;
+            foreach (KeyValuePair<Collider, Collider> pair in now)
+                Notify(pair, before.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
+            foreach (KeyValuePair<Collider, Collider> pair in before)
+                if (!now.Contains(pair) && Engine.IsAlive(pair.Key) && Engine.IsAlive(pair.Value)) Notify(pair, "OnTriggerExit");
+        }
+
+        static void Notify(KeyValuePair<Collider, Collider> pair, string message)
+        {
+            if (Engine.IsAlive(pair.Key)) Engine.Send(pair.Key.gameObject, message, pair.Value);
+            if (Engine.IsAlive(pair.Value)) Engine.Send(pair.Value.gameObject, message, pair.Key);
+        }
+
+        static bool IsBody(Collider c)
+        {
+            return c.GetComponent<CharacterController>() != null || c.GetComponent<NavMeshAgent>() != null;
+        }
+
+        static bool Overlap(Collider a, Collider b)
+        {
+            BoxCollider boxA = a as BoxCollider, boxB = b as BoxCollider;
+            if (boxA != null && boxB != null) return BoxesOverlap(boxA, boxB);
+            if (boxA != null || boxB != null)
+            {
+                Transform capsule = (boxA != null ? b : a).transform;
+                return CapsuleDistance(boxA ?? boxB, capsule.position + Vector3.down * 0.5f, capsule.position + Vector3.up * 0.5f) <= 0.5f;
+            }
+            return false;
+        }
+
+        // A CharacterController is Unity's default capsule (radius 0.5, height 2) around its object's position: the distance from its
+        // segment to the box, found by a ternary search, the distance being convex along the segment.
+        static float CapsuleDistance(BoxCollider box, Vector3 from, Vector3 to)
+        {
+            Vector3 center, half;
+            Vector3[] axes = BoxInWorld(box, out center, out half);
+            float lo = 0f, hi = 1f;
+            for (int i = 0; i < 40; i++)
+            {
+                float m1 = lo + (hi - lo) / 3f, m2 = hi - (hi - lo) / 3f;
+                if (PointDistance(Vector3.Lerp(from, to, m1), center, axes, half) <= PointDistance(Vector3.Lerp(from, to, m2), center, axes, half)) hi = m2;
+                else lo = m1;
+            }
+            return PointDistance(Vector3.Lerp(from, to, lo), center, axes, half);
+        }
+
+        static float PointDistance(Vector3 point, Vector3 center, Vector3[] axes, Vector3 half)
+        {
+            Vector3 d = point - center;
+            float[] h = { half.x, half.y, half.z };
+            float sum = 0f;
+            for (int i = 0; i < 3; i++)
+            {
+                float outside = Mathf.Abs(Vector3.Dot(d, axes[i])) - h[i];
+                if (outside > 0f) sum += outside * outside;
+            }
+            return Mathf.Sqrt(sum);
+        }
+
+        // Two boxes overlap unless one of the 15 axes of the separating axis test separates them.
+        static bool BoxesOverlap(BoxCollider a, BoxCollider b)
+        {
+            Vector3 ca, ha, cb, hb;
+            Vector3[] axesA = BoxInWorld(a, out ca, out ha), axesB = BoxInWorld(b, out cb, out hb);
+            List<Vector3> tests = new List<Vector3>(axesA);
+            tests.AddRange(axesB);
+            foreach (Vector3 u in axesA)
+                foreach (Vector3 v in axesB)
+                    if (Vector3.Cross(u, v).sqrMagnitude > 1e-8f) tests.Add(Vector3.Cross(u, v).normalized);
+            foreach (Vector3 l in tests)
+                if (Mathf.Abs(Vector3.Dot(cb - ca, l)) > Radius(l, axesA, ha) + Radius(l, axesB, hb)) return false;
+            return true;
+        }
+
+        static float Radius(Vector3 axis, Vector3[] axes, Vector3 half)
+        {
+            return Mathf.Abs(Vector3.Dot(axis, axes[0])) * half.x + Mathf.Abs(Vector3.Dot(axis, axes[1])) * half.y + Mathf.Abs(Vector3.Dot(axis, axes[2])) * half.z;
+        }
+
+        static Vector3[] BoxInWorld(BoxCollider box, out Vector3 center, out Vector3 half)
+        {
+            Transform t = box.transform;
+            Vector3 scale = Vector3.Scale(box.size, t.lossyScale) * 0.5f;
+            center = t.TransformPoint(box.center);
+            half = new Vector3(Mathf.Abs(scale.x), Mathf.Abs(scale.y), Mathf.Abs(scale.z));
+            return new Vector3[] { t.rotation * Vector3.right, t.rotation * Vector3.up, t.rotation * Vector3.forward };
         }
     }
 

@@ -346,6 +346,7 @@ namespace UnityEngine
             foreach (Behaviour b in all)
                 if (b._running && !b._started && !b._destroyed) { b._started = true; Call(b, "Start"); }
             Phase(all, "FixedUpdate");
+            Physics.SendTriggers();
             Phase(all, "Update");
 
             foreach (InvokeEntry e in Invokes.ToArray())
@@ -426,6 +427,7 @@ namespace UnityEngine
             Down.Clear();
             Up.Clear();
             Axes.Clear();
+            Physics.Touching.Clear();
             PendingLevel = null;
             QuitRequested = false;
             PointerOverUI = false;

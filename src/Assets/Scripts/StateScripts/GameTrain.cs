@@ -271,6 +271,7 @@ public class GameTrain : MonoBehaviour {
 						Debug.Log ("DEPARTING -> TRAvelling");
 						_initSpeed = 0;
 						_currentTime = 0;
+						_edgeBlocker.SetActive(true);
 						if(GameMgr.Instance.OnTrain)
 						{
 							_state = STATE.TRAVELLING;
@@ -621,6 +622,7 @@ public class GameTrain : MonoBehaviour {
 
 			Debug.Log(" (1b)  --                            --  distance to Door " + agent.remainingDistance);
 		}
+		_agentsWaitingTrainList.Clear();
 	}
 
 	public void MoveNpcInsideTrain(NonPlayableCharacter npc)

@@ -325,6 +325,10 @@ public class UIHelper : MonoBehaviour
 		_coloringCharIndex = 0;
 		_currentCharColorTime = _charDelay;
 
+		_coloredText.text = string.Empty;
+		_coloredText.text += _backText.text[_coloringCharIndex];
+		_coloredText.gameObject.SetActive(true);
+
 		if (AudioController.IsPlaying(_currentAudioId))
 		{
 			AudioController.Stop(_currentAudioId);
