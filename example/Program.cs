@@ -7,7 +7,7 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 
 // The host's part: registers the scenes, loads the splash, runs frames and feeds the player's actions read from standard input,
-// printing the game's log and what the player sees change (panels shown or hidden, texts shown).
+// printing the game's log and what the player sees change (panels shown or hidden, texts and sprites shown).
 static class Program
 {
     const float Step = 0.02f;
@@ -47,7 +47,7 @@ static class Program
     static void Act(string line)
     {
         string[] w = line.Split(' ', 3);
-        GameObject target = w[0] == "wait" || w[0] == "point" ? null : Find(w[0] == "type" || w[0] == "drag" ? w[1] : line.Substring(w[0].Length + 1));
+        GameObject target = w[0] == "wait" || w[0] == "point" ? null : Find(w[0] == "type" || w[0] == "drag" ? w[1] : line.Substring(w[0].Length + 1), w[0] == "click");
         switch (w[0])
         {
             case "type":
@@ -97,9 +97,11 @@ static class Program
 
     static float Num(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
-    static GameObject Find(string name)
+    // A click acts on the named object that is a button or a toggle.
+    static GameObject Find(string name, bool control)
     {
-        GameObject g = GameObject.Find(name);
+        GameObject g = !control ? GameObject.Find(name) : Array.Find(UnityEngine.Object.FindObjectsOfType<GameObject>(),
+            o => o.name == name && (o.GetComponent<Button>() != null || o.GetComponent<Toggle>() != null));
         if (g == null) throw new ArgumentException("nothing named '" + name + "' on screen");
         return g;
     }
@@ -136,16 +138,17 @@ static class Program
             }
             foreach (Text t in root.GetComponentsInChildren<Text>(true)) Seen(texts, t, t.text);
             foreach (TextMesh t in root.GetComponentsInChildren<TextMesh>(true)) Seen(texts, t, t.text);
+            foreach (SpriteRenderer s in root.GetComponentsInChildren<SpriteRenderer>(true)) Seen(texts, s, s.sprite == null ? "" : s.sprite.name, "sprite");
         }
         _panels = panels;
         _texts = texts;
     }
 
-    static void Seen(Dictionary<Component, string> texts, Component c, string text)
+    static void Seen(Dictionary<Component, string> texts, Component c, string text, string kind = "text")
     {
         string was;
         texts[c] = text;
         if ((_texts.TryGetValue(c, out was) ? was != text : !string.IsNullOrEmpty(text)) && c.gameObject.activeInHierarchy)
-            Out.WriteLine("  text " + c.name + ": " + text);
+            Out.WriteLine("  " + kind + " " + c.name + ": " + text);
     }
 }

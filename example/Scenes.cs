@@ -28,13 +28,20 @@ static class Scenes
                 for (int i = 1; i <= 2; i++) Asset(m + "_" + p + i).AddComponent<Animator>();
         }
         GameObject reward = Asset("Recompensa");
+        // A mission object: its trigger box around it and its rally point, two metres in front of it.
         for (int id = 1; id <= 7; id++)
         {
             GameObject o = Asset("MObj_" + id.ToString("00"));
             o.layer = ObjLayer;
-            o.AddComponent<BoxCollider>();
-            Set(o.AddComponent<InteractiveObj>(), "_type", InteractiveObj.I_TYPE.QUEST, "_id", id, "_questObjReward", reward);
+            BoxCollider box = o.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.center = new Vector3(0f, 0.5f, -1f);
+            box.size = new Vector3(2f, 1f, 4f);
+            GameObject rally = Go("Punto", o);
+            rally.transform.localPosition = new Vector3(0f, 0f, -2f);
+            Set(o.AddComponent<InteractiveObj>(), "_type", InteractiveObj.I_TYPE.QUEST, "_id", id, "_questObjReward", reward, "_ralyPoint", rally.transform);
         }
+        Asset("Prefabs/algun_tipo_de_prefijo_1");
         foreach (string c in new[] { "Watch", "Use", "Talk", "Quest", "Pick" }) Asset("Coin_" + c);
         Asset("Puntero");
         Asset("Ayudante_tren");
@@ -193,7 +200,7 @@ static class Scenes
         ScrollSystem_SavedGames saved = Scroll<ScrollSystem_SavedGames>(login, "_element", row, "_elementHeigthPerWidth", 0.25f,
             "_loginPanel", login, "_loginFailPanel", wrong, "_thigsToActivate", new List<GameObject> { games });
         Btn("Entrar", login, existing.searchForPlayer);
-        Btn("Ver partidas", login, () => saved.LoadUserName(loginInput.gameObject), saved.SetUp);
+        Btn("Ver partidas", login, () => saved._RemoveButtons(saved.transform.Find("Panel_Content")), () => saved.LoadUserName(loginInput.gameObject), saved.SetUp);
         Btn("Volver", login, Show(login, start));
 
         Slider[] sliders = new Slider[4];
@@ -345,12 +352,17 @@ static class Scenes
         Spot("Bancos_anden", 4f, 14f, 2, 4, 5);
         Spot("Panel_informacion", -4f, 6f, 3, 6);
         Spot("Maquina_expendedora", 8f, 4f, 4, 7);
+        // The final mission's spots for costume 1: where the costume lies, the door, the costume's trigger and the quest item's trigger.
+        foreach (QuestSpot.OBJECT_TYPE type in Enum.GetValues(typeof(QuestSpot.OBJECT_TYPE)))
+            Add<QuestSpot>(At("QuestSpot", -9f + 6f * (int)type, 16f, "Disfraz_" + type), "_type", type, "_idList", new List<int> { 1 });
 
         GameObject turnstile = At("Turnstile", 0f, -4f, "Torno");
-        turnstile.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
+        BoxCollider gate = turnstile.AddComponent<BoxCollider>();
+        gate.size = new Vector3(2f, 2f, 1f);
+        gate.isTrigger = true;
         Add<Turnstile>(turnstile, "_leftDoor", Go("Puerta_izquierda", turnstile), "_rightDoor", Go("Puerta_derecha", turnstile),
             "_blockingCollider", Go("Bloqueo", turnstile), "_light", Go("Luz", turnstile).AddComponent<SpriteRenderer>(),
-            "_actionSpriteObj", Off(Go("Accion", turnstile)), "_openTexture", new Sprite(), "_closeTexture", new Sprite(), "_doorsOffset", 0.5f, "_openingTime", 0.5f);
+            "_actionSpriteObj", Off(Go("Accion", turnstile)), "_openTexture", new Sprite { name = "Verde" }, "_closeTexture", new Sprite { name = "Roja" }, "_doorsOffset", 0.5f, "_openingTime", 0.5f);
 
         StationBuildData data = Go("Estacion").AddComponent<StationBuildData>();
         data.StationName = "Las Rosas";
