@@ -45,6 +45,7 @@ public class CrowdTests : GameTest
             "_breakTimeRange", Vector2.one, "_lookingTimeRange", Vector2.one, "_talkingTimeRange", new Vector2(1f, 3f), "_sittingTimeRange", Vector2.one,
             "_interactionProbability", probability, "_interactionCooldown", 1f);
         GameObject go = npc.gameObject;
+        go.GetComponent<BoxCollider>().isTrigger = true;
         Set(npc, "_hairElements", Parts(go, "Hair"), "_headElement", Parts(go, "Head", 1)[0], "_headTextures", new List<Texture> { new Texture { name = "Hair0" }, new Texture { name = "Hair1" } },
             "_chestElements", Parts(go, "Shirt"), "_legsElements", Parts(go, "Jeans"), "_leftFootElements", Parts(go, "Shoe"), "_rightFootElements", Parts(go, "Shoe"), "_headBone", Child(go, "HeadBone"));
         return npc;
@@ -61,14 +62,30 @@ public class CrowdTests : GameTest
 
     static NPCBehaviour[] Shown(NPCMgr mgr) { return mgr.GetComponentsInChildren<NPCBehaviour>(); }
 
-    static InteractiveObj Interactive(params object[] fields)
+    static T Trigger<T>(GameObject go) where T : Component
     {
-        InteractiveObj obj = Build<InteractiveObj>("Object", fields);
-        obj.enabled = false;
+        go.AddComponent<BoxCollider>().isTrigger = true;
+        return go.AddComponent<T>();
+    }
+
+    static InteractiveObj Interactive(GameObject go, params object[] fields)
+    {
+        InteractiveObj obj = Trigger<InteractiveObj>(go);
+        Set(obj, fields);
         return obj;
     }
 
-    static void Touch(Component who, Component other) { who.SendMessage("OnTriggerEnter", other.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver); }
+    // The player the interactive objects find, away from the crowd.
+    static void Player() { Point("Player", 0, -50).AddComponent<PlayerController>().enabled = false; }
+
+    // who passes by other: for a frame of the engine it stands beside it, then goes on from where it was.
+    static void Touch(Component who, Component other)
+    {
+        Vector3 way = who.transform.position;
+        who.transform.position = other.transform.position + Vector3.right * 0.5f;
+        EngineHost.RunFrame();
+        who.transform.position = way;
+    }
 
     [Fact]
     public void TheCrowdSpawnsStopsRespawnsOnANewLevelAndGoesBackToThePool()
@@ -116,7 +133,7 @@ public class CrowdTests : GameTest
         Assert.Equal(new Vector3(40, 0, 0), mgr.InformationNpc.transform.position);
         Assert.Equal(new Vector3(60, 0, 0), guard.transform.position);
 
-        Touch(Build<NPCInactivator>("Exit"), active[0]);
+        Touch(active[0], Trigger<NPCInactivator>(new GameObject("Exit")));
         Assert.False(active[0].gameObject.activeSelf);
         Assert.Equal(NPCBehaviour.NPCGROUP.POOL, active[0].Group);
         Assert.Equal(2, Shown(mgr).Length);
@@ -151,11 +168,12 @@ public class CrowdTests : GameTest
     public void NpcsLookSitAndTalkWhenCooldownAndProbabilityLetThem()
     {
         Point("NpcDestinationExit", 0, 50);
+        Player();
         NPCBehaviour a = Npc(), b = Npc(null, 0f);
         b.transform.position = new Vector3(3, 0, 0);
         a.gameObject.SetActive(true);
         b.gameObject.SetActive(true);
-        InteractiveObj sign = Interactive("_type", InteractiveObj.I_TYPE.OBSERVABLE);
+        InteractiveObj sign = Interactive(Point("Sign", -3, 0), "_type", InteractiveObj.I_TYPE.OBSERVABLE);
         Touch(a, sign);
         Assert.Equal(Walk, a.State);
         EngineHost.RunSeconds(1.1f);
@@ -168,7 +186,6 @@ public class CrowdTests : GameTest
         Assert.Equal(Walk, a.State);
 
         Touch(b, a);
-        Touch(a, b);
         Assert.Equal(new[] { Walk, Walk }, new[] { a.State, b.State });
         EngineHost.RunSeconds(1.1f);
         Touch(a, b);
@@ -180,7 +197,7 @@ public class CrowdTests : GameTest
         Assert.Equal(Walk, b.State);
 
         EngineHost.RunSeconds(1.1f);
-        Touch(a, Interactive("_type", InteractiveObj.I_TYPE.ACTIONABLE, "_aType", InteractiveObj.ACTION_TYPE.STATION_SIT,
+        Touch(a, Interactive(Point("Bench", 2, 2), "_type", InteractiveObj.I_TYPE.ACTIONABLE, "_aType", InteractiveObj.ACTION_TYPE.STATION_SIT,
             "_ralyPoint", Point("Seat", 2, 2).transform, "_lookingPos", Point("View", 2, 3)));
         EngineHost.RunSeconds(3f);
         Assert.Equal(NPCBehaviour.NPCState.Sit, a.State);
@@ -203,9 +220,10 @@ public class CrowdTests : GameTest
     [Fact]
     public void APassengerWalksBreaksLooksAndBoardsTheTrainThroughADoor()
     {
-        Point("Player", 0, 0);
+        Player();
         NonPlayableCharacter npc = Agent<NonPlayableCharacter>("NPC_Boy", null, "_walkingSpeed", 2f, "_stoppingDistance", 0.1f, "_minCooldownTime", 0.5f,
             "_maxCooldownTime", 0.5f, "_minBreakTime", 1f, "_maxBreakTime", 1f, "_breakTimeProb", 1f, "_interactionProb", 1f, "_signITime", 1f, "_binITime", 2f, "_sitITime", 0.5f);
+        npc.gameObject.AddComponent<BoxCollider>();
         npc.gameObject.SetActive(true);
         Animator anim = npc.GetComponent<Animator>();
         npc.Move(new Vector3(0, 0, 20));
@@ -217,12 +235,12 @@ public class CrowdTests : GameTest
         EngineHost.RunSeconds(0.2f);
         Assert.Equal("Walk", anim.CurrentState);
         Set(npc, "_breakTimeProb", 0f);
-        Touch(npc, Interactive("_type", InteractiveObj.I_TYPE.OBSERVABLE));
+        Touch(npc, Interactive(Point("Sign", -3, 0), "_type", InteractiveObj.I_TYPE.OBSERVABLE));
         EngineHost.RunSeconds(0.9f);
         Assert.Equal("Sneak", anim.CurrentState);
         EngineHost.RunSeconds(0.2f);
         Assert.Equal("Walk", anim.CurrentState);
-        Touch(npc, Interactive("_type", InteractiveObj.I_TYPE.LITTERBIN));
+        Touch(npc, Interactive(Point("Bin", 3, 0), "_type", InteractiveObj.I_TYPE.LITTERBIN));
         EngineHost.RunSeconds(1.9f);
         Assert.Equal("Sneak", anim.CurrentState);
         EngineHost.RunSeconds(0.2f);
@@ -233,9 +251,7 @@ public class CrowdTests : GameTest
         TrainDoor door = Door(train, "Door"), other = Door(train, "OtherDoor");
         Set(door, "_attachedDoor", other);
         Set(other, "_attachedDoor", door);
-        InteractiveObj handle = Child(door.gameObject, "Handle").AddComponent<InteractiveObj>();
-        handle.enabled = false;
-        Set(handle, "_type", InteractiveObj.I_TYPE.ACTIONABLE, "_aType", InteractiveObj.ACTION_TYPE.TRAIN_DOOR,
+        InteractiveObj handle = Interactive(Child(door.gameObject, "Handle"), "_type", InteractiveObj.I_TYPE.ACTIONABLE, "_aType", InteractiveObj.ACTION_TYPE.TRAIN_DOOR,
             "_ralyPoint", Point("Platform", 5, 18).transform, "_ralyPoint2", Point("Inside", 5, 22).transform);
         GameTrain gameTrain = train.AddComponent<GameTrain>();
         Set(gameTrain, "_leftSideLeftDoors", new List<TrainDoor> { door }, "_startPos", train.transform, "_stopPos", train.transform, "_edgeBlocker", Child(train, "Edge"),

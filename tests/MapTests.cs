@@ -233,7 +233,7 @@ public class MapTests : GameTest
         Assert.False(mapObj.activeSelf);
         Set(game, "_currentMission", new Mission { Id = 1, Type = GameMgr.MISSION_TYPE.EXPLORATION });
         Text text = Ui("Text", stations).AddComponent<Text>();
-        Build<UIHelper>("UIHelper", "_backText", text, "_balloon", new GameObject("Balloon"));
+        Build<UIHelper>("UIHelper", "_backText", text, "_coloredText", Ui("Colored", stations).AddComponent<Text>(), "_balloon", new GameObject("Balloon"));
         map.ReadStation(list[1].gameObject);
         Assert.Equal("Alsacia", text.text);
         Assert.True(AudioController.IsPlaying("st_018"));

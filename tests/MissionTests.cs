@@ -64,7 +64,7 @@ public class MissionTests : GameTest
     {
         GameObject o = new GameObject(path);
         EngineHost.RegisterAsset(path, o);
-        o.AddComponent<BoxCollider>();
+        o.AddComponent<BoxCollider>().isTrigger = true;
         Set(o.AddComponent<InteractiveObj>(), "_type", type, "_id", id, "_questObjReward", reward);
     }
 
@@ -78,7 +78,21 @@ public class MissionTests : GameTest
     void Reach(InteractiveObj o)
     {
         player.GetComponent<PlayerController>().IObj = o;
-        o.SendMessage("OnTriggerEnter", player, SendMessageOptions.DontRequireReceiver);
+        Walk(o.transform.position);
+    }
+
+    void Walk(Vector3 to)
+    {
+        player.transform.position = to;
+        EngineHost.RunFrame();
+    }
+
+    static TriggerSwitch Switch(Vector3 at, bool negative)
+    {
+        TriggerSwitch s = Build<TriggerSwitch>("Switch", "_trigger", Build<FeedbackTrigger>("Feedback", "_negative", negative));
+        s.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+        s.transform.position = at;
+        return s;
     }
 
     static InteractiveObj[] Objects(InteractiveObj.I_TYPE type) { return UnityEngine.Object.FindObjectsOfType<InteractiveObj>().Where(o => o.Type == type).ToArray(); }
@@ -271,6 +285,7 @@ public class MissionTests : GameTest
         Assert.Equal(FinalMission.STATE.START, fm.FM_STATE);
         Assert.Equal(new[] { 0f, 1f, 2f, 3f }, Objects(InteractiveObj.I_TYPE.COSTUME).Select(o => o.transform.position.x).OrderBy(x => x));
         Assert.All(Objects(InteractiveObj.I_TYPE.COSTUME), o => Assert.Equal(1f, o.transform.position.y));
+        Assert.Contains("target was: Player", EngineHost.Log);
         gm.CostumeQuestTriggerEntered();
         Assert.Equal(FinalMission.STATE.START, fm.FM_STATE);
         Reach(Objects(InteractiveObj.I_TYPE.COSTUME)[0]);
@@ -290,16 +305,19 @@ public class MissionTests : GameTest
         Level(0);
         Play(M(1, T.EXPLORATION));
         EngineHost.RunSeconds(15f + Seek);
-        TriggerSwitch good = Build<TriggerSwitch>("Switch", "_trigger", Build<FeedbackTrigger>("Feedback"));
-        TriggerSwitch bad = Build<TriggerSwitch>("Switch", "_trigger", Build<FeedbackTrigger>("Feedback", "_negative", true));
-        good.SendMessage("OnTriggerEnter", player, SendMessageOptions.DontRequireReceiver);
+        TriggerSwitch good = Switch(new Vector3(-4, 0, 0), false), bad = Switch(new Vector3(-8, 0, 0), true);
+        Walk(good.transform.position);
         EngineHost.RunSeconds(Seek + 0.1f);
         Assert.Equal("¡Muy bien! Vas por buen camino.", back.text);
+        Assert.True(colored.gameObject.activeSelf);
+        Assert.InRange(colored.text.Length, 1, 8);
+        Assert.StartsWith(colored.text, back.text);
         Assert.True(AudioController.IsPlaying("exp_01_pf_00"));
         EngineHost.RunSeconds(5f + Seek);
         Assert.False(panel.activeSelf);
         Assert.Equal("¡Muy bien! Vas por buen camino.", back.text);
-        bad.SendMessage("OnTriggerEnter", player, SendMessageOptions.DontRequireReceiver);
+        Assert.Equal(back.text, colored.text);
+        Walk(bad.transform.position);
         EngineHost.RunSeconds(Seek + 0.1f);
         Assert.Equal("Por aquí no está. Prueba en otro sitio.", back.text);
         EngineHost.RunSeconds(5f + 2 * Seek);

@@ -20,7 +20,6 @@ public class PlayerTests : GameTest
     Button _next, _prev;
 
     Vector3 Pos { get { return _player.transform.position; } }
-    Collider Body { get { return _player.collider; } }
     float Speed { get { return _anim.GetFloat("Speed"); } }
 
     static Vector3 V(float x, float y, float z) { return new Vector3(x, y, z); }
@@ -33,12 +32,13 @@ public class PlayerTests : GameTest
         return g;
     }
 
-    static void Box(GameObject g, int layer, Vector3 size, Vector3 center = default(Vector3))
+    static BoxCollider Box(GameObject g, int layer, Vector3 size, Vector3 center = default(Vector3))
     {
         BoxCollider b = g.AddComponent<BoxCollider>();
         g.layer = layer;
         b.size = size;
         b.center = center;
+        return b;
     }
 
     static GameObject Prefab(string name)
@@ -77,7 +77,8 @@ public class PlayerTests : GameTest
     {
         GameObject g = At(name, pos);
         g.SetActive(false);
-        Box(g, ObjLayer, V(2f, 2f, 2f));
+        Vector3 d = rally - pos; // its trigger reaches the rally point (and as far on the other side, a door's inner one)
+        Box(g, ObjLayer, V(2f + 2f * Mathf.Abs(d.x), 2f + 2f * Mathf.Abs(d.y), 2f + 2f * Mathf.Abs(d.z))).isTrigger = true;
         InteractiveObj o = g.AddComponent<InteractiveObj>();
         Set(o, "_type", type, "_ralyPoint", At(name + "Rally", rally, rallyYaw).transform);
         Set(o, fields);
@@ -96,11 +97,11 @@ public class PlayerTests : GameTest
         RunFrame();
     }
 
-    void Reach(InteractiveObj o, float seconds = 3f)
+    // Clicks the object and runs until its trigger takes the player (the player's capsule touches it), and one frame more.
+    void Reach(InteractiveObj o)
     {
         Click(o.transform.position);
-        RunSeconds(seconds);
-        Send(o, "OnTriggerEnter");
+        for (int i = 0; i < 300 && _player.IObj != null; i++) RunFrame();
         RunFrame();
     }
 
@@ -139,11 +140,6 @@ public class PlayerTests : GameTest
     bool LooksAt(GameObject who)
     {
         return Vector3.Angle(_dialogCam.transform.forward, who.transform.position + V(0f, 1.6f, 0f) - _dialogCam.transform.position) < 1f;
-    }
-
-    void Send(Component to, string message)
-    {
-        to.SendMessage(message, Body, SendMessageOptions.DontRequireReceiver);
     }
 
     static void Near(Vector3 expected, Vector3 actual)
@@ -203,39 +199,47 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
-    public void ClickingAnObjectWalksToItsRallyPointAndPicksItOnArrival()
+    public void AnObjectIsPickedWhenClickedInItsZoneOrReachedAfterAClick()
     {
         Scene();
         InteractiveObj coin = Obj("Moneda", IT.PICKABLE, V(10f, 1f, 10f), V(8f, 0f, 10f), 90f);
-        RunFrame();
-        Send(coin, "OnTriggerEnter");
+        _player.transform.position = V(8f, 0f, 10f);
+        RunFrames(2);
         Assert.True(coin != null);
         Click(coin.transform.position);
-        RunSeconds(3f);
-        Near(V(8f, 0f, 10f), Pos);
-        Assert.Equal(90f, _player.transform.eulerAngles.y, 1);
-        Send(coin, "OnTriggerEnter");
-        RunFrame();
         Assert.True(coin == null);
+        InteractiveObj far = Obj("Moneda2", IT.PICKABLE, V(-10f, 1f, 10f), V(-8f, 0f, 10f), 270f);
+        Click(far.transform.position);
+        Assert.True(far != null);
+        RunSeconds(3.5f);
+        Assert.True(far == null);
+        Near(V(-8f, 0f, 10f), Pos);
+        Assert.Equal(270f, _player.transform.eulerAngles.y, 1);
         NoErrors();
     }
 
     [Fact]
-    public void ObservingPutsTheCameraAtTheAnchorAndLocksThePlayer()
+    public void ObservingPutsTheCameraAtTheAnchorAndLocksThePlayerAndAClickEndsIt()
     {
         Scene();
+        _cam.CharacterLoaded = true;
         GameObject view = At("Vista", V(0f, 2f, 9f), 30f);
         InteractiveObj map = Obj("Plano", IT.OBSERVABLE, V(0f, 0f, 10f), V(0f, 0f, 8f), 0f,
             "_camAnchor", view, "_lookingPos", At("Mirar", V(0f, 0f, 7f)));
         Reach(map);
         Assert.Same(view.transform, _cam.transform.parent);
         Near(view.transform.position, _cam.transform.position);
-        Near(V(0f, 0f, 7f), Pos);
+        Near(V(0f, 0f, 5f), Pos); // set at the looking point, then 2 back as it arrives
+        Assert.True(Get<bool>(_player, "_locked"));
         SetAxis("Mouse X", 10f);
-        Click(V(5f, 0f, 0f));
-        Near(V(0f, 0f, 7f), Pos);
-        Near(view.transform.position, _cam.transform.position);
+        RunFrame();
         Assert.Equal(30f, _cam.transform.eulerAngles.y, 1);
+        Click(V(0f, 0f, 9f));
+        Assert.Same(GameObject.Find("CameraRig").transform, _cam.transform.parent);
+        Assert.Equal(5f, Speed);
+        RunSeconds(2f);
+        Near(Pos + V(0f, 100f, 0f), _cam.transform.position);
+        Near(Vector3.down, _cam.transform.forward);
         NoErrors();
     }
 
@@ -251,9 +255,9 @@ public class PlayerTests : GameTest
         RunSeconds(0.6f);
         Assert.NotEqual(0f, info.transform.eulerAngles.y, 0);
         Assert.Equal("Bienvenido al metro.", _text.text);
-        Vector3 at = Pos;
         Click(V(5f, 0f, 0f));
-        Assert.Equal(at, Pos);
+        RunSeconds(1.5f);
+        Near(V(0f, 0f, 8f), Pos);
         NoErrors();
     }
 
@@ -269,7 +273,7 @@ public class PlayerTests : GameTest
         Near(V(5f, 0f, 10f), npc.transform.position);
         InteractiveObj bench = Obj("Banco", IT.ACTIONABLE, V(-5f, 0f, 10f), V(-5f, 0f, 8f), 180f,
             "_aType", AT.STATION_SIT);
-        Reach(bench, 4f);
+        Reach(bench);
         Assert.True(_anim.GetBool("Sit"));
         RunSeconds(1f);
         Click(V(0f, 0f, 0f));
@@ -301,17 +305,17 @@ public class PlayerTests : GameTest
         InteractiveObj trigger = Obj("Abrir", IT.ACTIONABLE, V(0f, 0f, 20f), V(0f, 0f, 18f), 0f,
             "_aType", AT.TRAIN_DOOR, "_ralyPoint2", At("Dentro", V(0f, 0f, 22f), 180f).transform);
         trigger.transform.parent = doors[0].transform;
-        Reach(trigger, 4f);
-        Near(V(0f, 0f, 18f), Pos);
+        Reach(trigger);
         RunSeconds(1.1f);
+        Near(V(0f, 0f, 18f), Pos);
         Near(V(0.5f, 0f, 20.2f), doors[0].transform.position);
         Near(V(-0.5f, 0f, 20.2f), doors[1].transform.position);
         Click(V(0f, 0f, 26f));
         RunSeconds(2f);
         Reach(trigger);
+        RunSeconds(1.1f);
         Near(V(0f, 0f, 22f), Pos);
         Assert.Equal(180f, _player.transform.eulerAngles.y, 1);
-        RunSeconds(1.1f);
         Near(V(-0.5f, 0f, 20f), doors[0].transform.position);
         NoErrors();
     }
@@ -326,14 +330,16 @@ public class PlayerTests : GameTest
             if (icons[i] == null) continue;
             Prefab(icons[i]);
             InteractiveObj o = Obj("Obj" + i, (IT)i, V(i * 4f, 0f, 10f), V(i * 4f, 0f, 8f), 0f);
-            InteractiveObjFeed zone = Child(o.gameObject, "Zona").AddComponent<InteractiveObjFeed>();
-            Set(zone, "_yOffset", 3f);
+            GameObject zone = Child(o.gameObject, "Zona");
+            Box(zone, 0, V(3f, 2f, 3f)).isTrigger = true;
+            Set(zone.AddComponent<InteractiveObjFeed>(), "_yOffset", 3f);
+            _player.transform.position = o.transform.position;
             RunFrame();
-            Send(zone, "OnTriggerEnter");
             Transform icon = o.transform.Find(icons[i] + "(Clone)");
             Assert.True(icon.gameObject.activeSelf);
             Near(o.transform.position + Vector3.up * 3f, icon.position);
-            Send(zone, "OnTriggerExit");
+            _player.transform.position = Vector3.zero;
+            RunFrame();
             Assert.False(icon.gameObject.activeSelf);
         }
         NoErrors();
@@ -358,7 +364,7 @@ public class PlayerTests : GameTest
         sec.SetNode(a);
         Dialogues(guard.gameObject, Line(-1, 1, 0, 0, "Hola, ¿te ayudo?"), Line(0, 2, 1, 1, "¿Qué buscas?", "2", "Billetes", "3", "Nada", "2", "No sé"),
             Line(1, -1, 0, 0, "Las máquinas están allí."), Line(1, -1, 0, 0, "Adiós."));
-        Reach(guard.GetComponent<InteractiveObj>(), 2f);
+        Reach(guard.GetComponent<InteractiveObj>());
         Assert.False(_cam.gameObject.activeSelf || _ui.activeSelf || _root.activeSelf);
         Assert.True(talk.GetBool("Talk") && LooksAt(guard.gameObject));
         Assert.True(Vector3.Angle(guard.transform.forward, Pos - guard.transform.position) < 1f);
@@ -396,20 +402,18 @@ public class PlayerTests : GameTest
         Scene();
         GameObject platform = At("Plataforma", V(0f, 0f, 10f));
         Box(platform, FloorLayer, V(3f, 1f, 3f), V(0f, -0.5f, 0f));
-        Box(At("Piso", V(0f, 3.5f, 22f)), FloorLayer, V(20f, 1f, 16f));
+        Box(At("Piso", V(0f, 3.5f, 21f)), FloorLayer, V(20f, 1f, 16f));
         GameObject lift = At("Ascensor", V(0f, 0f, 10f));
         lift.AddComponent<BoxCollider>().isTrigger = true;
         Set(lift.AddComponent<MovingPlatform>(), "_platform", platform.transform, "_platformSpeed", 2f,
             "_tourPoints", new List<Transform> { At("Abajo", V(0f, 0f, 10f)).transform, At("Arriba", V(0f, 4f, 15f)).transform });
         Click(V(0f, 0f, 10f));
-        RunSeconds(2.2f);
-        Send(lift.transform, "OnTriggerEnter");
-        RunSeconds(1f);
-        Near(V(0f, 1.25f, 11.56f), Pos);
+        RunSeconds(2.8f);
+        Near(V(0f, 1.25f, 10.66f), Pos); // boarded where its capsule touched the trigger, 0.9 short of the centre
         Click(V(10f, 0f, 0f));
         Assert.Equal(0f, Speed);
         RunSeconds(2.5f);
-        Near(V(0f, 4f, 15f), Pos);
+        Near(V(0f, 4f, 14.1f), Pos);
         Near(V(0f, 0f, 10f), platform.transform.position);
         Click(V(0f, 0f, 20f));
         Assert.Equal(5f, Speed);
@@ -417,7 +421,7 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
-    public void TheCameraFollowsThePlayerAndComesBackAfterSittingInTheTrain()
+    public void TheCameraFollowsThePlayerAndComesBackAfterSittingInTheTrainWhoseSeatIsFreeAgain()
     {
         Scene();
         _cam.CharacterLoaded = true;
@@ -443,6 +447,12 @@ public class PlayerTests : GameTest
         Assert.False(_anim.GetBool("Sit"));
         Near(V(10f, 100f, 8f), _cam.transform.position);
         Near(Vector3.down, _cam.transform.forward);
+        Assert.True(seat.GetComponent<Collider>().enabled);
+        Reach(seat);
+        RunSeconds(0.6f);
+        Assert.True(_anim.GetBool("Sit"));
+        Assert.Same(window.transform.GetChild(0), _cam.transform.parent);
+        Near(window.transform.position, _cam.transform.position);
         NoErrors();
     }
 }

@@ -8,11 +8,12 @@ using S = GestureRecognitionState;
 // Issue 10: the turnstile with the ticket, trains, doors, boarding, travelling and the platform edge.
 public class TrainTests : GameTest
 {
-    const SendMessageOptions Any = SendMessageOptions.DontRequireReceiver;
     readonly Sprite _open = new Sprite(), _closed = new Sprite();
     GameObject _ticket, _fb, _cam;
     Text _said;
     Collider _player;
+
+    static readonly Vector3 Hall = V(-5, 1, 0);
 
     static Vector3 V(float x, float y, float z) { return new Vector3(x, y, z); }
 
@@ -41,6 +42,7 @@ public class TrainTests : GameTest
         pc.gameObject.tag = "Player";
         Set(pc, "_cameraPivot", Child(pc.gameObject, "Pivot"), "_movementHelper", new GameObject("Helper"));
         _player = pc.GetComponent<Collider>();
+        _player.transform.position = Hall;
         _cam = Child(pc.CameraPivot, "Camera", "GameCamera");
         GameMgr.Instance.GameCamera = _cam;
         EngineHost.RunFrame();
@@ -53,7 +55,18 @@ public class TrainTests : GameTest
         UIHelper.Instance.SendMessage("OnDrag", drag);
     }
 
-    void Step(Component on, bool enter = true) { on.SendMessage(enter ? "OnTriggerEnter" : "OnTriggerExit", _player, Any); }
+    // The player stands on the trigger, or goes back to the hall, for a frame of the engine.
+    void Step(Component on, bool enter = true)
+    {
+        _player.transform.position = enter ? on.transform.position + Vector3.up : Hall;
+        EngineHost.RunFrame();
+    }
+
+    static T Trigger<T>(T c) where T : Component
+    {
+        c.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+        return c;
+    }
 
     static void Run(float seconds) { EngineHost.RunSeconds(seconds); }
 
@@ -64,7 +77,7 @@ public class TrainTests : GameTest
         GameObject g = new GameObject("Gate") { tag = "Turnstile" };
         GameObject action = Child(g, "Action");
         action.SetActive(false);
-        Turnstile t = g.AddComponent<Turnstile>();
+        Turnstile t = Trigger(g.AddComponent<Turnstile>());
         Set(t, "_leftDoor", Child(g, "L"), "_rightDoor", Child(g, "R"), "_blockingCollider", Child(g, "Block"),
             "_light", Child(g, "Light").AddComponent<SpriteRenderer>(), "_actionSpriteObj", action, "_openTexture", _open, "_closeTexture", _closed,
             "_doorsOffset", 0.5f, "_openingTime", 1f);
@@ -98,7 +111,7 @@ public class TrainTests : GameTest
         GameObject handle = Child(door.gameObject, "Handle");
         Set(handle.AddComponent<InteractiveObj>(), "_ralyPoint", Child(handle, "Raly").transform);
         GameObject cols = Child(t, "DoorColliders");
-        Child(cols, "Detector").AddComponent<TrainPlayerDetector>();
+        Trigger(Child(cols, "Detector").AddComponent<TrainPlayerDetector>());
         GameObject tunnel = Child(t, "Tunnel");
         tunnel.AddComponent<MeshRenderer>().sharedMaterial = new Material();
         GameObject camParent = Child(t, "CamParent");
@@ -140,10 +153,9 @@ public class TrainTests : GameTest
         spot.transform.position = V(5, 0, 5);
         new GameObject("Node") { tag = "PatrolNode" }.AddComponent<PatrolNode>();
         new GameObject("Info") { tag = "InfoSpawnPoint" };
-        TrainSpawner sp = Build<TrainSpawner>("Spawner", "_lineId", 1, "_targetDir", GameMgr.DIRECTION.NS, "_reactivationTime", 5f);
+        TrainSpawner sp = Trigger(Build<TrainSpawner>("Spawner", "_lineId", 1, "_targetDir", GameMgr.DIRECTION.NS, "_reactivationTime", 5f));
         sp.gameObject.tag = "TrainSpawner";
-        sp.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-        sp.transform.position = Vector3.down;
+        sp.transform.position = V(3, -0.5f, 0);
         Set(sp, "_trainSpawnTransform", At(sp, -20), "_trainPlatformPosTransform", At(sp, 0), "_trainExitPosTransform", At(sp, 30));
         return sp;
     }
@@ -165,6 +177,8 @@ public class TrainTests : GameTest
         Set(guard.AddComponent<SecurityMan>(), "_cooldownNodeTime", 999f);
         Set(mgr.AddComponent<NPCMgr>(), "_securityMan", guard.GetComponent<SecurityMan>(), "_informationNpc", Child(mgr, "InfoNpc"));
         mgr.SetActive(true);
+        new GameObject("Exit") { tag = "NpcSpawnStation" }.transform.position = V(9, 0, 9);
+        NPCMgr.Instance.ScanSceneForNpcPoints();
     }
 
     static NavMeshAgent Npc(string name)
@@ -258,15 +272,13 @@ public class TrainTests : GameTest
         Crowd();
         TrainAsset();
         TrainSpawner sp = Level();
-        new GameObject("Exit") { tag = "NpcSpawnStation" }.transform.position = V(9, 0, 9);
-        NPCMgr.Instance.ScanSceneForNpcPoints();
         NavMeshAgent waiting = Npc("Waiting"), rider = Npc("Rider");
-        EngineHost.RunFrame();
-        sp.SendMessage("OnTriggerEnter", waiting.GetComponent<Collider>(), Any);
+        waiting.transform.position = V(3, 0, 0);
         GameTrain train = Spawn(sp);
         GameObject root = GameMgr.Instance.Train;
         Near(V(0, 0, -20), train.transform.position);
         Assert.False(sp.GetComponent<Collider>().enabled);
+        Step(sp, false);
         train.MoveNpcInsideTrain(rider.GetComponent<NonPlayableCharacter>());
         Run(2f);
         Assert.InRange(train.transform.position.z, -9f, -6f);
@@ -335,6 +347,8 @@ public class TrainTests : GameTest
         Crowd();
         TrainAsset();
         TrainSpawner sp = Level();
+        NavMeshAgent waiting = Npc("Waiting");
+        waiting.transform.position = V(3, 0, 0);
         Build<MapMgr>("MapMgr").LoadMapObject();
         GameMgr gm = GameMgr.Instance;
         Line line = MapMgr.Instance.Map.LinesList[1];
@@ -347,8 +361,14 @@ public class TrainTests : GameTest
         Set(gm, "_baseLevelLoaded", true, "_currentMissionObject", key);
         EngineHost.RegisterScene(5, "L1_BASIC_00", () => Level());
         GameTrain train = Spawn(sp);
+        GameObject edge = train.transform.Find("Edge").gameObject;
         Step(train.GetComponentInChildren<TrainPlayerDetector>());
-        Run(9.5f);
+        Run(4f);
+        Assert.False(edge.activeSelf);
+        Near(train.transform.Find("Door0/Handle/Raly").position, waiting.destination);
+        train.MoveNpcInsideTrain(waiting.GetComponent<NonPlayableCharacter>());
+        Run(5.5f);
+        Assert.True(edge.activeSelf);
         Assert.Equal("Alsacia\nLínea 1", Shown("Sign"));
         Assert.Equal("Línea 2", Shown("LineSign"));
         Assert.True(train.transform.Find("Tunnel").renderer.sharedMaterial.mainTextureOffset.x > 0.1f);
@@ -356,7 +376,9 @@ public class TrainTests : GameTest
         StationModule module = Object.FindObjectOfType<StationModule>();
         Assert.Equal("AlsaciaBaseFloor", module.BaseFloor.renderer.sharedMaterial.mainTexture.name);
         Assert.Equal("Alsacia", module.CanvasObj.GetComponent<Text>().text);
-        Run(8.5f);
+        Run(2f);
+        Near(V(9, 0, 9), waiting.destination);
+        Run(6.5f);
         Assert.Equal("L1_BASIC_00", Application.loadedLevelName);
         Assert.Equal(STATION_TYPE.L1_BASIC_00, gm.PreviousSType);
         Run(2f);
@@ -397,10 +419,10 @@ public class TrainTests : GameTest
         GameObject warning = new GameObject("Warning");
         warning.AddComponent<MeshRenderer>();
         warning.SetActive(false);
-        PlatformEdgeBlocker edge = Build<PlatformEdgeBlocker>("Edge", "_playerFreezingTime", 2f, "_pushBackDistance", 1f, "_feedbackGO", warning,
-            "_tilingTextureSpeed", new Vector2(1, 0));
+        PlatformEdgeBlocker edge = Trigger(Build<PlatformEdgeBlocker>("Edge", "_playerFreezingTime", 2f, "_pushBackDistance", 1f, "_feedbackGO", warning,
+            "_tilingTextureSpeed", new Vector2(1, 0)));
         Step(edge);
-        Near(V(0, 0, 1), _player.transform.position);
+        Near(V(0, 1, 1), _player.transform.position);
         Assert.True(warning.activeSelf && Get<bool>(_player.GetComponent<PlayerController>(), "_locked"));
         Assert.Equal("Cuidado, debes esperar detrás de la línea", _said.text);
         Run(2.1f);

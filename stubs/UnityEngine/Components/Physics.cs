@@ -145,7 +145,8 @@ namespace UnityEngine
         internal static HashSet<KeyValuePair<Collider, Collider>> Touching = new HashSet<KeyValuePair<Collider, Collider>>();
 
         // The physics step's trigger messages: a trigger and a moving body (a CharacterController, or an object moved by a NavMeshAgent)
-        // whose shapes overlap get OnTriggerEnter in the first frame, OnTriggerStay in the later ones and OnTriggerExit when they part.
+        // whose shapes overlap get OnTriggerEnter in the first frame, OnTriggerStay in the later ones and OnTriggerExit when they part
+        // (none when one of them is disabled, deactivated or destroyed instead).
         internal static void SendTriggers()
         {
             List<Collider> all = new List<Collider>();
@@ -166,7 +167,7 @@ namespace UnityEngine
             foreach (KeyValuePair<Collider, Collider> pair in now)
                 Notify(pair, before.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
             foreach (KeyValuePair<Collider, Collider> pair in before)
-                if (!now.Contains(pair) && Engine.IsAlive(pair.Key) && Engine.IsAlive(pair.Value)) Notify(pair, "OnTriggerExit");
+                if (!now.Contains(pair) && all.Contains(pair.Key) && all.Contains(pair.Value)) Notify(pair, "OnTriggerExit");
         }
 
         static void Notify(KeyValuePair<Collider, Collider> pair, string message)
@@ -183,11 +184,12 @@ namespace UnityEngine
         static bool Overlap(Collider a, Collider b)
         {
             BoxCollider boxA = a as BoxCollider, boxB = b as BoxCollider;
+            Collider capsule = boxA == null ? a : b;
             if (boxA != null && boxB != null) return BoxesOverlap(boxA, boxB);
-            if (boxA != null || boxB != null)
+            if ((boxA != null || boxB != null) && capsule is CharacterController)
             {
-                Transform capsule = (boxA != null ? b : a).transform;
-                return CapsuleDistance(boxA ?? boxB, capsule.position + Vector3.down * 0.5f, capsule.position + Vector3.up * 0.5f) <= 0.5f;
+                Vector3 at = capsule.transform.position;
+                return CapsuleDistance(boxA ?? boxB, at + Vector3.down * 0.5f, at + Vector3.up * 0.5f) <= 0.5f;
             }
             return false;
         }
