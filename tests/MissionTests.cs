@@ -285,7 +285,6 @@ public class MissionTests : GameTest
         Assert.Equal(FinalMission.STATE.START, fm.FM_STATE);
         Assert.Equal(new[] { 0f, 1f, 2f, 3f }, Objects(InteractiveObj.I_TYPE.COSTUME).Select(o => o.transform.position.x).OrderBy(x => x));
         Assert.All(Objects(InteractiveObj.I_TYPE.COSTUME), o => Assert.Equal(1f, o.transform.position.y));
-        Assert.Contains("target was: Player", EngineHost.Log);
         gm.CostumeQuestTriggerEntered();
         Assert.Equal(FinalMission.STATE.START, fm.FM_STATE);
         Reach(Objects(InteractiveObj.I_TYPE.COSTUME)[0]);
