@@ -119,6 +119,8 @@ public class StationBuildTests : GameTest
         Assert.Equal(new[] { 2, 2, 2, 2, 2, 2, 2, 2, 2, 2, 2 }, new[] { Count(stairs, "LeftStairsTile"), Count(stairs, "MiddleStairsTile"), Count(stairs, "RightStairsTile"),
             Count(stairs, "LeftStairsWall"), Count(stairs, "RightStairsWall"), Count(stairs, "LeftStairsWallLineColorList1"), Count(stairs, "RightStairsWallLineColorList1"),
             Count(stairs, "LeftStairsRoof"), Count(stairs, "MiddleStairsRoof"), Count(stairs, "RightStairsRoof"), Count(stairs, "LeftStairsWallBorder") });
+        stairs.GetComponent<StationModule>().TileThisElement();
+        Assert.Equal(new[] { 2, 2 }, new[] { Count(stairs, "LeftStairsTile"), Count(stairs, "RightStairsWall") });
         NoErrors();
     }
 
@@ -159,6 +161,7 @@ public class StationBuildTests : GameTest
         props.FillPropList();
         GameObject benchRoot = Get<GameObject>(props, "_benchRoot");
         Assert.Equal(props.PropPoolStack.Count, props.PropPoolStack.Select(e => e.Key).Distinct().Count());
+        Assert.Equal(System.Enum.GetValues<PropManager.PROP_TYPE>(), props.PropPoolStack.Select(e => e.Key).OrderBy(k => k));
         Assert.All(props.PropPoolStack, e => Assert.Equal(2, e.ObjectPool.Count(o => !o.activeSelf)));
         Assert.Equal(new[] { benchRoot.transform.GetChild(0).gameObject, benchRoot.transform.GetChild(1).gameObject },
             props.PropPoolStack.Find(e => e.Key == PropManager.PROP_TYPE.BENCH).ObjectPool);

@@ -93,6 +93,10 @@ public class PropManager : MonoBehaviour
     private GameObject _infoChairRoot;
     
     void Awake(){
+		if (Instance != null && Instance != this) {
+			Destroy (gameObject);
+			return;
+		}
 		if (Instance == null)
 			Instance = this;
 
@@ -195,6 +199,16 @@ public class PropManager : MonoBehaviour
                 }
                 _propPool.Add(entry);
             }
+            {
+                PropPoolEntry entry = new PropPoolEntry();
+                entry.Key = PROP_TYPE.PLUG;
+                entry.ObjectPool = new List<GameObject>();
+                for (int i = 0; i < _plugRoot.transform.childCount; i++)
+                {
+                    entry.ObjectPool.Add(_plugRoot.transform.GetChild(i).gameObject);
+                }
+                _propPool.Add(entry);
+            }
 
             {
                 PropPoolEntry entry = new PropPoolEntry();
@@ -283,6 +297,26 @@ public class PropManager : MonoBehaviour
                 for (int i = 0; i < _arrowSignRoot.transform.childCount; i++)
                 {
                     entry.ObjectPool.Add(_arrowSignRoot.transform.GetChild(i).gameObject);
+                }
+                _propPool.Add(entry);
+            }
+            {
+                PropPoolEntry entry = new PropPoolEntry();
+                entry.Key = PROP_TYPE.HUNG_SIGN;
+                entry.ObjectPool = new List<GameObject>();
+                for (int i = 0; i < _hungSignRoot.transform.childCount; i++)
+                {
+                    entry.ObjectPool.Add(_hungSignRoot.transform.GetChild(i).gameObject);
+                }
+                _propPool.Add(entry);
+            }
+            {
+                PropPoolEntry entry = new PropPoolEntry();
+                entry.Key = PROP_TYPE.INFO_CHAIR;
+                entry.ObjectPool = new List<GameObject>();
+                for (int i = 0; i < _infoChairRoot.transform.childCount; i++)
+                {
+                    entry.ObjectPool.Add(_infoChairRoot.transform.GetChild(i).gameObject);
                 }
                 _propPool.Add(entry);
             }

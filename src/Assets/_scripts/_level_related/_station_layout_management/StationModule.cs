@@ -138,6 +138,7 @@ public class StationModule : MonoBehaviour {
 
 			for (int i = 0; i < Dimensions.x; i++) {
 				for (int j = 0; j < Dimensions.y; j++) {
+					tempWallsTile = borderTile = lineTile = null;
 
 					if (i == 0 || i == Dimensions.x - 1 || j == 0 || j == Dimensions.y - 1) {
 
@@ -202,7 +203,7 @@ public class StationModule : MonoBehaviour {
 								borderTile = (GameObject)Instantiate (WallBorder, new Vector3 (_startSpawnPoint.x + i, _startSpawnPoint.y, _startSpawnPoint.z + j), Quaternion.identity);
 							
 								borderTile.transform.parent = Floor_root.transform;
-								_spawnedTileList.Add (floorTile);
+								_spawnedTileList.Add (borderTile);
 
 								lineTile = (GameObject)Instantiate (WallLineColorList [gameMgr.CurrentLine.Id] , new Vector3 (_startSpawnPoint.x + i, _startSpawnPoint.y, _startSpawnPoint.z + j), Quaternion.identity);
 								AttachedColorTiles.Add (lineTile);
@@ -210,7 +211,7 @@ public class StationModule : MonoBehaviour {
 
 
 								tempWallsTile.transform.localEulerAngles = borderTile.transform.localEulerAngles = lineTile.transform.localEulerAngles = new Vector3 (0, angle, 0);
-								_spawnedTileList.Add (tempWallsTile);
+								_spawnedTileList.Add (lineTile);
 							} else if (j == Dimensions.y - 1) {
 								angle = 180;
 								tempWallsTile = (GameObject)Instantiate (BaseWall, new Vector3 (_startSpawnPoint.x + i, _startSpawnPoint.y, _startSpawnPoint.z + j), Quaternion.identity);
@@ -319,7 +320,7 @@ public class StationModule : MonoBehaviour {
 							borderTile = (GameObject)Instantiate (WallBorder, new Vector3 (_startSpawnPoint.x + i, _startSpawnPoint.y, _startSpawnPoint.z + j), Quaternion.identity);
 
 							borderTile.transform.parent = Floor_root.transform;
-							_spawnedTileList.Add (floorTile);
+							_spawnedTileList.Add (borderTile);
 
 							lineTile = (GameObject)Instantiate (WallLineColorList [gameMgr.CurrentLine.Id]  , new Vector3 (_startSpawnPoint.x + i, _startSpawnPoint.y, _startSpawnPoint.z + j), Quaternion.identity);
 							AttachedColorTiles.Add (lineTile);
@@ -922,6 +923,7 @@ public class StationModule : MonoBehaviour {
 						roofTile = (GameObject)Instantiate (MiddleStairsRoof, new Vector3 (_startSpawnPoint.x + i, _startSpawnPoint.y + j, _startSpawnPoint.z + (j / 2)), Quaternion.identity);
 						roofTile.transform.parent = Floor_root.transform;
 					}
+					_spawnedTileList.Add (floorTile);
 				}
 			}
 				break;
@@ -1076,7 +1078,7 @@ public class StationModule : MonoBehaviour {
 		gameMgr = GameObject.FindGameObjectWithTag("GameMgr").GetComponent<GameMgr>();
 		levelMgr = GameObject.FindGameObjectWithTag("LevelMgr").GetComponent<LevelMgr>();
 
-		lineId = levelMgr.StationBuildDataList.Find(sD => sD.StationId == gameMgr.CurrentStation.Id)
+		lineId = levelMgr.StationBuildDataList.Find(sD => sD.StationId == StationId)
 			.KeyValueLineList.Find(kV => kV.Key == ColorLineKey).LineId;
 
 
@@ -1093,7 +1095,7 @@ public class StationModule : MonoBehaviour {
 					if (entry.z == 0) {
 						angle = (borderCoords.y == 0) ? 0 : 180;
 					} else if (entry.w == 0) {
-						angle = (borderCoords.x == 0) ? 270 : 90;
+						angle = (borderCoords.x == 0) ? 90 : 270;
 					}
 
 					GameObject wall = (GameObject)Instantiate (BaseWall, new Vector3 (_startSpawnPoint.x + borderCoords.x, _startSpawnPoint.y, _startSpawnPoint.z + borderCoords.y), Quaternion.identity);

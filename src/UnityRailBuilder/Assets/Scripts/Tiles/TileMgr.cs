@@ -40,6 +40,11 @@ public class TileMgr : MonoBehaviour
 
 	void Awake()
 	{
+		if(Instance != null && Instance != this)
+		{
+			Destroy(gameObject);
+			return;
+		}
 		if(Instance == null)
 		{
 			Instance = this;
