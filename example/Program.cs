@@ -47,7 +47,7 @@ static class Program
     static void Act(string line)
     {
         string[] w = line.Split(' ', 3);
-        GameObject target = w[0] == "wait" || w[0] == "point" ? null : Find(w[0] == "type" || w[0] == "drag" ? w[1] : line.Substring(w[0].Length + 1), w[0] == "click");
+        GameObject target = Array.IndexOf(new[] { "type", "click", "tap", "drag" }, w[0]) < 0 ? null : Find(w[0] == "type" || w[0] == "drag" ? w[1] : line.Substring(w[0].Length + 1), w[0] == "click");
         switch (w[0])
         {
             case "type":
@@ -58,7 +58,7 @@ static class Program
                 Button button = target.GetComponent<Button>();
                 Toggle toggle = target.GetComponent<Toggle>();
                 if (button != null && button.interactable) button.onClick.Invoke();
-                else if (toggle != null) toggle.isOn = !toggle.isOn;
+                else if (toggle != null && toggle.interactable) toggle.isOn = !toggle.isOn;
                 break;
             case "tap":
                 Gesture("OnTap", new TapGesture { Selection = target, State = GestureRecognitionState.Ended });

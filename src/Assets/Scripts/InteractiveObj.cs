@@ -217,6 +217,7 @@ public class InteractiveObj : MonoBehaviour {
 
                               case ACTION_TYPE.TRAIN_SIT:
                                     _sitting = true;
+                                    _currentTime = 0f;
                                     _playerC.Sit( true );                                                                                      // Sit and look the window
                                     GetComponent<Collider>().enabled = false;
                                     _playerCam = GameObject.FindGameObjectWithTag( "GameCamera" );

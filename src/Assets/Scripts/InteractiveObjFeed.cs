@@ -65,7 +65,7 @@ public class InteractiveObjFeed : MonoBehaviour {
                               break;
                   }
                   
-                  _feedbackIcon.SetActive( true );
+                  if ( _feedbackIcon != null ) { _feedbackIcon.SetActive( true ); }
             }
       }
 
@@ -73,7 +73,7 @@ public class InteractiveObjFeed : MonoBehaviour {
       {
             if ( other.CompareTag( "Player" ) )
             {
-                  _feedbackIcon.SetActive( false );
+                  if ( _feedbackIcon != null ) { _feedbackIcon.SetActive( false ); }
             }
       }
 }

@@ -335,7 +335,7 @@ public class PlayerController : MonoBehaviour {
                 else
                 {
                     _pointer.transform.position = _pointerInitPos;
-                    _pointer.transform.rotation = Quaternion.LookRotation(-_hit.normal);
+                    _pointer.transform.rotation = Quaternion.LookRotation(_hit.normal);
                     _pointer.transform.Rotate(_pointerRotOffset);
                     _pointer.SetActive(true);
                 }
@@ -361,10 +361,12 @@ public class PlayerController : MonoBehaviour {
                         _securityMan.ResetHead();
                         _securityMan = null;
                     }
+                    _goToRalyPoint = false;
+                    _iObj = null;
                     SetTargetPos();
                 }
             }
-            if(Vector3.Angle(_playerRefTransform.forward, _targetRot) > _minRalyRotation)
+            if(_move && Vector3.Angle(_playerRefTransform.forward, _movementDirection) > _minRalyRotation)
             {
                 _rotate = true;
             }
@@ -410,7 +412,7 @@ public class PlayerController : MonoBehaviour {
 
             if(_goToRalyPoint)
             {
-                Vector3 dir = Vector3.RotateTowards(transform.forward, _movementDirection, 180*Time.deltaTime, 0f);
+                Vector3 dir = Vector3.RotateTowards(transform.forward, _movementDirection, 180*Mathf.Deg2Rad*Time.deltaTime, 0f);
                 dir = new Vector3(dir.x, 0, dir.z);
                 Debug.DrawRay(transform.position, dir, Color.red);
                 transform.rotation = Quaternion.LookRotation(dir);
@@ -422,7 +424,7 @@ public class PlayerController : MonoBehaviour {
             }
             else
             {
-                Vector3 dir = Vector3.RotateTowards(transform.forward, _movementDirection, 180*Time.deltaTime, 0f);
+                Vector3 dir = Vector3.RotateTowards(transform.forward, _movementDirection, 180*Mathf.Deg2Rad*Time.deltaTime, 0f);
                 dir = new Vector3(dir.x, 0, dir.z);
                 transform.rotation = Quaternion.LookRotation(dir);
                 if(Vector3.Angle(_playerRefTransform.forward, _movementDirection) <= _minRalyRotation)
@@ -503,7 +505,7 @@ public class PlayerController : MonoBehaviour {
         {
             if(Physics.Raycast(_hit.transform.position + _hit.transform.forward*0.5f, Vector3.down, out _hit, Mathf.Infinity, _floorMask))
             {
-                _movementHelper.transform.position = _hit.transform.position;
+                _movementHelper.transform.position = _hit.point;
             }
             else
             {
@@ -517,6 +519,10 @@ public class PlayerController : MonoBehaviour {
         if(Mathf.Pow(2, _hit.collider.gameObject.layer) == _trainMask.value && _movementHelper.transform.parent == null)
         {
             _movementHelper.transform.parent = _hit.transform.parent.parent;
+        }
+        else if(Mathf.Pow(2, _hit.collider.gameObject.layer) != _trainMask.value)
+        {
+            _movementHelper.transform.parent = null;
         }
         _movementHelper.transform.rotation = Quaternion.identity;
         _initRot = transform.rotation.eulerAngles;
