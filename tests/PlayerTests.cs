@@ -449,10 +449,79 @@ public class PlayerTests : GameTest
         Near(Vector3.down, _cam.transform.forward);
         Assert.True(seat.GetComponent<Collider>().enabled);
         Reach(seat);
+        Assert.NotSame(window.transform.GetChild(0), _cam.transform.parent); // the second sitting waits for its animation too
         RunSeconds(0.6f);
         Assert.True(_anim.GetBool("Sit"));
         Assert.Same(window.transform.GetChild(0), _cam.transform.parent);
         Near(window.transform.position, _cam.transform.position);
+        NoErrors();
+    }
+
+    [Fact]
+    public void AnObjectWithoutAnIconLetsThePlayerPassByIt()
+    {
+        Scene();
+        InteractiveObj bin = Obj("Papelera", IT.LITTERBIN, V(0f, 0f, 10f), V(0f, 0f, 8f), 0f);
+        GameObject zone = Child(bin.gameObject, "Zona");
+        Box(zone, 0, V(3f, 2f, 3f)).isTrigger = true;
+        zone.AddComponent<InteractiveObjFeed>();
+        _player.transform.position = bin.transform.position;
+        RunFrame();
+        _player.transform.position = Vector3.zero;
+        RunFrame();
+        NoErrors();
+    }
+
+    [Fact]
+    public void ThePlayerTurnsTowardsTheClickedPoint()
+    {
+        Scene();
+        Click(V(10f, 0f, 0f));
+        RunSeconds(2.5f);
+        Near(V(10f, 0f, 0f), Pos);
+        Assert.InRange(_player.transform.eulerAngles.y, 88f, 92f);
+        NoErrors();
+    }
+
+    [Fact]
+    public void AClickOnTheFloorOnTheWayToAnObjectGoesToTheFloor()
+    {
+        Scene();
+        InteractiveObj coin = Obj("Moneda", IT.PICKABLE, V(-10f, 1f, 10f), V(-8f, 0f, 10f), 270f);
+        Click(coin.transform.position);
+        RunSeconds(0.5f);
+        Click(V(5f, 0f, 0f));
+        RunSeconds(2.5f);
+        Near(V(5f, 0f, 0f), Pos);
+        Assert.True(coin != null);
+        NoErrors();
+    }
+
+    [Fact]
+    public void AClickOnAWallWalksToTheFloorInFrontOfIt()
+    {
+        Scene();
+        Set(_player, "_wallMask", (LayerMask)(1 << 10));
+        Box(At("Muro", V(10f, 1f, 10f)), 10, V(4f, 2f, 1f));
+        Click(V(10f, 0f, 10f));
+        RunSeconds(4f);
+        Near(V(10f, 0f, 10.5f), Pos);
+        NoErrors();
+    }
+
+    [Fact]
+    public void AClickOnTheStationAfterOneOnTheTrainStaysWhenTheTrainLeaves()
+    {
+        Scene();
+        Set(_player, "_trainMask", (LayerMask)(1 << 11));
+        GameObject train = At("Tren", V(0f, 0f, 20f));
+        Box(Child(Child(train, "Vagon"), "Suelo"), 11, V(10f, 1f, 10f), V(0f, -0.3f, 0f));
+        Click(V(0f, 0f, 18f));
+        RunSeconds(0.5f);
+        Click(V(10f, 0f, 0f));
+        train.transform.position = V(0f, 0f, 60f);
+        RunSeconds(3f);
+        Near(V(10f, 0f, 0f), Pos);
         NoErrors();
     }
 }
