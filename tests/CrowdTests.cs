@@ -305,7 +305,7 @@ public class CrowdTests : GameTest
         guard.LookAt(player.transform);
         Assert.True(Vector3.Dot(head.forward, (player.transform.position - head.position).normalized) > 0.99f);
         guard.ResetHead();
-        Assert.Equal(Vector3.forward, head.forward);
+        Assert.Equal(guard.transform.forward, head.forward);
         guard.Move();
         EngineHost.RunFrame();
         Assert.True(anim.GetBool("Walk"));
@@ -314,6 +314,42 @@ public class CrowdTests : GameTest
         guard.Resume();
         EngineHost.RunFrame();
         Assert.Equal(stopped.x - 0.08f, guard.transform.position.x, 3);
+        NoErrors();
+    }
+
+    [Fact]
+    public void AnNpcThatPassesASeatWithoutSittingStillLooksAtTheNextSign()
+    {
+        Point("NpcDestinationExit", 0, 50);
+        Player();
+        NPCBehaviour npc = Npc(null, 0f);
+        npc.gameObject.SetActive(true);
+        EngineHost.RunSeconds(1.1f);
+        Touch(npc, Interactive(Point("Bench", 2, 2), "_type", InteractiveObj.I_TYPE.ACTIONABLE, "_aType", InteractiveObj.ACTION_TYPE.STATION_SIT,
+            "_ralyPoint", Point("Seat", 2, 2).transform, "_lookingPos", Point("View", 2, 3)));
+        Assert.Equal(Walk, npc.State);
+        Touch(npc, Interactive(Point("Sign", -3, 0), "_type", InteractiveObj.I_TYPE.OBSERVABLE));
+        Assert.Equal(NPCBehaviour.NPCState.Look, npc.State);
+        NoErrors();
+    }
+
+    [Fact]
+    public void APassengerWalksOnPastADialogueSpotAndOtherTriggersWhileLooking()
+    {
+        Player();
+        NonPlayableCharacter npc = Agent<NonPlayableCharacter>("NPC_Boy", null, "_walkingSpeed", 2f, "_stoppingDistance", 0.1f, "_minCooldownTime", 9f,
+            "_maxCooldownTime", 9f, "_interactionProb", 1f, "_signITime", 1f);
+        npc.gameObject.AddComponent<BoxCollider>();
+        npc.gameObject.SetActive(true);
+        npc.Move(new Vector3(0, 0, 20));
+        Touch(npc, Interactive(Point("Info", 3, 0), "_type", InteractiveObj.I_TYPE.DIALOGUE));
+        float z = npc.transform.position.z;
+        EngineHost.RunSeconds(0.5f);
+        Assert.InRange(npc.transform.position.z, z + 0.9f, z + 1.1f);
+        Touch(npc, Interactive(Point("Sign", -3, 0), "_type", InteractiveObj.I_TYPE.OBSERVABLE));
+        Touch(npc, Trigger<BoxCollider>(new GameObject("Edge")));
+        EngineHost.RunSeconds(1.1f);
+        Assert.Equal("Walk", npc.GetComponent<Animator>().CurrentState);
         NoErrors();
     }
 }

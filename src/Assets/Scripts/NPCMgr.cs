@@ -43,6 +43,11 @@ public class NPCMgr : MonoBehaviour {
 
     void Awake()
     {
+        if (Instance != null && Instance != this)
+        {
+            Destroy(gameObject);
+            return;
+        }
         if (Instance == null)
         {
             Instance = this;

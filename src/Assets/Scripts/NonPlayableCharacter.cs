@@ -241,9 +241,13 @@ public class NonPlayableCharacter : MonoBehaviour {
                                     Move(_targetPos);
                                 }
                                 break;
+                            default:
+                                Move(_targetPos);
+                                break;
                         }
                         break;
                     default:
+                        Move(_targetPos);
                         break;
                 }
                 break;
@@ -257,12 +261,13 @@ public class NonPlayableCharacter : MonoBehaviour {
     /// <param name="other">The other Collider involved in this collision.</param>
     private void OnTriggerEnter(Collider other)
     {
-        _iObj = other.gameObject.GetComponent<InteractiveObj>();
+        InteractiveObj iObj = other.gameObject.GetComponent<InteractiveObj>();
 
-        if (_iObj == null)
+        if (iObj == null)
         {
             return;
         }
+        _iObj = iObj;
 
         if (other.gameObject.GetComponent<InteractiveObj>().Type != InteractiveObj.I_TYPE.ACTIONABLE
                || (other.gameObject.GetComponent<InteractiveObj>().Type == InteractiveObj.I_TYPE.ACTIONABLE

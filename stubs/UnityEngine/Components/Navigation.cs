@@ -1,16 +1,18 @@
-// Plain stand-in for the Unity engine (UnityEngine): NavMeshAgent (moves straight toward its destination each frame) and NavMeshObstacle. Not Unity's code; written from how src/ calls it.
+// Plain stand-in for the Unity engine (UnityEngine): NavMeshAgent (moves straight toward its destination each frame; a new path is pending for the rest of the frame it was asked in) and NavMeshObstacle. Not Unity's code; written from how src/ calls it.
 namespace UnityEngine
 {
     public class NavMeshAgent : Behaviour
     {
         private Vector3 _destination;
         private bool _hasPath;
+        private int _pathFrame = -1;
 
         public float speed { get; set; } = 3.5f;
         public float stoppingDistance { get; set; }
         public bool updateRotation { get; set; } = true;
         public bool isStopped { get; set; }
         public Vector3 velocity { get; private set; }
+        public bool pathPending { get { return _pathFrame == Engine.CurrentFrame; } }
 
         public Vector3 destination
         {
@@ -22,7 +24,7 @@ namespace UnityEngine
         {
             get
             {
-                if (!_hasPath || transform.position == _destination)
+                if (!_hasPath || pathPending || transform.position == _destination)
                 {
                     return 0f;
                 }
@@ -34,6 +36,7 @@ namespace UnityEngine
         {
             _destination = target;
             _hasPath = true;
+            _pathFrame = Engine.CurrentFrame;
             isStopped = false;
             return true;
         }

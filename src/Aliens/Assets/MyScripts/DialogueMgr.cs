@@ -80,6 +80,11 @@ public class DialogueMgr : MonoBehaviour
 
     private void Awake()
     {
+        if (Instance != null && Instance != this)
+        {
+            Destroy(gameObject);
+            return;
+        }
         if (Instance == null)
         {
             Instance = this;
@@ -133,6 +138,7 @@ public class DialogueMgr : MonoBehaviour
         _playerUI.SetActive(false);
 
         _currentDialogue = _dialogueList[dialogueId];
+        _securityMan = null;
         if (_playerC == null)
         {
             _playerC = GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerController>();

@@ -52,6 +52,7 @@ public class SecurityMan : MonoBehaviour {
 				_state = STATE.WALK;
 				_animator.SetBool("Walk",true);
 				_agent.SetDestination(_currentNode.node.position);
+				_agent.Resume();
 			}
 			break;
 		case STATE.WALK:
@@ -126,7 +127,7 @@ public class SecurityMan : MonoBehaviour {
 	}
 
 	public void ResetHead() {
-		_head.transform.rotation = Quaternion.identity;
+		_head.transform.rotation = transform.rotation;
 		_isLooking = false;
 	}
 

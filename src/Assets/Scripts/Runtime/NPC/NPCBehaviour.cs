@@ -411,6 +411,10 @@ public class NPCBehaviour : MonoBehaviour {
             case InteractiveObj.I_TYPE.ACTIONABLE: ManageActionableObjects(_iObj.ActionType); break;
 
         }
+        if (_state != NPCState.Look && _state != NPCState.Sit)
+        {
+            _iObj = null;
+        }
     }
 
     void ManageActionableObjects(InteractiveObj.ACTION_TYPE actionType)
@@ -631,14 +635,14 @@ public class NPCBehaviour : MonoBehaviour {
         else
         {
             //First, move to point
-            if (_navMeshAgent.remainingDistance < .1f )
+            if (!_navMeshAgent.pathPending && _navMeshAgent.remainingDistance < .1f )
             {
                 FaceToTarget(_iObj.LookingPoint,6);
 
                 _animator.SetFloat(NPCANIM_SPEEDPARAM, _animator.GetFloat(NPCANIM_SPEEDPARAM) - Time.deltaTime);
                 _navMeshAgent.updateRotation = false;
             }
-            if(_navMeshAgent.remainingDistance == 0)
+            if(!_navMeshAgent.pathPending && _navMeshAgent.remainingDistance == 0)
             {
                 _animator.SetInteger(NPCANIM_STATEPARAM, (int)_state);
                 _animator.SetFloat(NPCANIM_SPEEDPARAM, 0f);
@@ -685,7 +689,7 @@ public class NPCBehaviour : MonoBehaviour {
     void OnEnterTalk()
     {
         _navMeshAgent.Stop();
-        int randomTalkAnim = UnityEngine.Random.Range(0, 3);
+        int randomTalkAnim = UnityEngine.Random.Range(0, TOTAL_TALKANIMS);
         _animator.SetFloat(NPCANIM_TALKTYPE, randomTalkAnim);
         _animator.SetInteger(NPCANIM_STATEPARAM, (int)_state);
 
