@@ -34,7 +34,7 @@ public class InteractiveMap: MonoBehaviour{
     InteractiveMapStation _stationPressed;
     InteractiveMapStation _highlightStation;
     List<GameObject> _currentPath;
-    List<Image> _currentPathTextures;
+    List<GameObject> _currentPathTextures;
 
     Vector2 _lastPos;
     Vector2 _currentPos;
@@ -101,7 +101,7 @@ public class InteractiveMap: MonoBehaviour{
         RectTransform image;
 
         if (_currentPathTextures == null) {
-            _currentPathTextures = new List<Image> ();
+            _currentPathTextures = new List<GameObject> ();
         } else {
             for (int i = 0; i < _currentPathTextures.Count; i++) {
                 Destroy (_currentPathTextures [i]);
@@ -119,6 +119,7 @@ public class InteractiveMap: MonoBehaviour{
                 GameObject go = (GameObject)Instantiate(_pathSprite, _currentPath[i].transform.position, Quaternion.Euler(dir.normalized));
                 go.transform.LookAt(_currentPath[i+1].transform);
                 go.transform.SetParent(_mapObj.transform);
+                _currentPathTextures.Add(go);
                 Debug.Log("dir mag: " + dir.magnitude);
                 image = go.GetComponentInChildren<RectTransform>();
                 image.sizeDelta = new Vector2(image.sizeDelta.x, dir.magnitude * _mapSpriteSize*128f);

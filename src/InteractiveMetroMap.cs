@@ -131,14 +131,16 @@ public class InteractiveMetroMap : MonoBehaviour,  IBeginDragHandler, IEndDragHa
             Debug.Log("mision de movilidad?");
             _isMovilityMision = true;
 
-            List<StaNode> lstStations = MapMgr.Instance.GetStationListPath(17,1,70,4);
+            List<StaNode> lstStations = MapMgr.Instance.GetStationListPath(gameManager.CurrentMissionPath[0].Id, gameManager.CurrentLine.Id, gameManager.TargetStation.Id, gameManager.TargetLine.Id);
             
             SearchSceneStations(lstStations);
+            _isMovilityMision = _Path.Count > 1;
 
             DrawWalkedPath();
         }
         else
         {
+            _isMovilityMision = false;
             ShowCurrentStation();
         }
 
@@ -303,6 +305,10 @@ public class InteractiveMetroMap : MonoBehaviour,  IBeginDragHandler, IEndDragHa
 
     private void ResetFutureSteps()
     {
+        foreach (GameObject pooledStep in _stepsPool)
+        {
+            Destroy(pooledStep);
+        }
         _stepsPool.Clear();
         for (int i = 0; i < _createdSteps.Count; i++)
         {

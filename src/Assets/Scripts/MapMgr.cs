@@ -12,6 +12,10 @@ public class MapMgr : MonoBehaviour {
   private Map _map;
 
   void Awake() {
+    if (Instance != null && Instance != this) {
+      Destroy(gameObject);
+      return;
+    }
     if (Instance == null) {
       Instance = this;
     }

@@ -55,6 +55,8 @@ public class UIHelper : MonoBehaviour
 	private List<IntStringKeyPair> _listSimpleTextBuffer;
 	private CompoundText _singleCompoundTextBuffer;
 	private List<CompoundText> _listCompoundTextBuffer;
+	private List<IntStringKeyPair> _readingTextList;
+	private List<CompoundText> _readingCTextList;
 
 	private Vector2 _ticketInitPos;
 	
@@ -155,6 +157,7 @@ public class UIHelper : MonoBehaviour
 				if (_currentCharColorTime >= _charColorTime)
 				{
 					_coloringCharIndex++;
+					_currentCharColorTime = 0;
 
 					if (_coloringCharIndex == _backText.text.Length)
 					{
@@ -168,13 +171,13 @@ public class UIHelper : MonoBehaviour
 						switch (_charToColor)
 						{
 							case ',':
-								_currentCharColorTime = _commaDelay;
+								_charColorTime = _commaDelay;
 								break;
 							case '.':
-								_currentCharColorTime = _periodDelay;
+								_charColorTime = _periodDelay;
 								break;
 							default:
-								_currentCharColorTime = _charDelay;
+								_charColorTime = _charDelay;
 								break;
 						}
 
@@ -208,14 +211,14 @@ public class UIHelper : MonoBehaviour
 					}
 					else
 					{
-						if (_currentTextType == TEXT_TYPE.INS)
+						if (_readingCTextList != null)
 						{
 							
-							ReadCompoundText(_currentMission.Instructions[_currentTextIndex], _currentTextType);
+							ReadCompoundText(_readingCTextList[_currentTextIndex], _currentTextType);
 						}
 						else
 						{
-							ReadText(_currentMission.EndTexts[_currentTextIndex], _currentTextType);
+							ReadText(_readingTextList[_currentTextIndex], _currentTextType);
 						}
 					}
 				}
@@ -273,6 +276,10 @@ public class UIHelper : MonoBehaviour
 						
 						var hintList = _currentMission.Hints.FindAll((h) => h.Dif == _currentDiff);
 						Debug.Log("Hints count " + hintList.Count);
+						if (hintList.Count == 0)
+						{
+							break;
+						}
 
 						ReadText(hintList[_currentHintIndex].KeyPair, TEXT_TYPE.HINT);
 
@@ -323,7 +330,7 @@ public class UIHelper : MonoBehaviour
 		_currentReadingTime = 0;
 		_currentCharColorTime = 0;
 		_coloringCharIndex = 0;
-		_currentCharColorTime = _charDelay;
+		_charColorTime = _charDelay;
 
 		_coloredText.text = string.Empty;
 		_coloredText.text += _backText.text[_coloringCharIndex];
@@ -346,6 +353,8 @@ public class UIHelper : MonoBehaviour
 	{
 		
 		_currentTextIndex = 0;
+		_readingTextList = textList;
+		_readingCTextList = null;
 
 		if (textList.Count > 1)
 		{
@@ -361,6 +370,7 @@ public class UIHelper : MonoBehaviour
 	{
 		
 		_currentTextIndex = 0;
+		_readingCTextList = cTextList;
 		_textListLenght = cTextList.Count;
 		if (cTextList.Count > 1)
 		{
@@ -379,6 +389,10 @@ public class UIHelper : MonoBehaviour
 		float currDelay = 0f;
 		
 		Debug.Log("reading c text. . .  " + cText.Key);
+		if (AudioController.IsPlaying(_currentAudioId))
+		{
+			AudioController.Stop(_currentAudioId);
+		}
 
 		for (var i = 0; i < cText.TextList.Count; i++)
 		{
@@ -413,6 +427,7 @@ public class UIHelper : MonoBehaviour
 			_currentText = cText.TextList[i].Value;
 			
 			currAudioId = CreateAudioId(type);
+			_currentAudioId = currAudioId;
 
 			//Schedule audios
 			if (i == 0)
@@ -436,7 +451,7 @@ public class UIHelper : MonoBehaviour
 		_currentReadingTime = 0;
 		_currentCharColorTime = 0;
 		_coloringCharIndex = 0;
-		_currentCharColorTime = _charDelay;
+		_charColorTime = _charDelay;
 
 		_backText.text = audioString;
 		_backText.gameObject.SetActive(true);
@@ -498,6 +513,7 @@ public class UIHelper : MonoBehaviour
 		}
 
 		_currentStepIndex = 0;
+		_currentHintIndex = 0;
 	}
 
 	public void NextStep()
@@ -716,7 +732,7 @@ public class UIHelper : MonoBehaviour
 		_readSimpleText = true;
 		
 		_singleSimpleTextBuffer = text;
-		
+		_currentTextType = type;
 		
 		
 		
