@@ -231,6 +231,10 @@ public class MapTests : GameTest
         Assert.Equal(new Vector3(15, 0, 10), cam.transform.position);
         map.Close();
         Assert.False(mapObj.activeSelf);
+        map.Open();
+        EngineHost.RunFrame();
+        Assert.Equal(2, mapObj.GetComponentsInChildren<RectTransform>().Length);
+        map.Close();
         Set(game, "_currentMission", new Mission { Id = 1, Type = GameMgr.MISSION_TYPE.EXPLORATION });
         Text text = Ui("Text", stations).AddComponent<Text>();
         Build<UIHelper>("UIHelper", "_backText", text, "_coloredText", Ui("Colored", stations).AddComponent<Text>(), "_balloon", new GameObject("Balloon"));
@@ -274,6 +278,10 @@ public class MapTests : GameTest
         Assert.Equal(new Vector3(20, 0, 0), current.transform.position);
         mapGo.SetActive(false);
         Set(game, "_currentMission", new Mission { Type = GameMgr.MISSION_TYPE.MOBILITY });
+        game.CurrentMissionPath = Line1.GetRange(0, 3);
+        game.CurrentLine = MapMgr.Instance.Map.LinesList[1];
+        Line line4 = game.TargetLine = MapMgr.Instance.Map.LinesList.Find(l => l.Id == 4);
+        game.TargetStation = line4.StationsList.Find(s => s.Id == 70);
         mapGo.SetActive(true);
         Assert.Equal(new Vector3(90, 0, 0), target.transform.position);
         Assert.Equal(230, cam.orthographicSize);
@@ -296,6 +304,21 @@ public class MapTests : GameTest
         mapGo.SetActive(false);
         Assert.Empty(content.GetComponentsInChildren<Image>());
         Assert.Equal(5, cam.orthographicSize);
+        game.CurrentMissionPath = Line1.GetRange(1, 4);
+        game.TargetLine = game.CurrentLine;
+        game.TargetStation = Line1[4];
+        mapGo.SetActive(true);
+        Assert.Equal(new Vector3(40, 0, 0), target.transform.position);
+        mapGo.SetActive(false);
+        Set(game, "_currentMission", new Mission { Type = GameMgr.MISSION_TYPE.EXPLORATION });
+        mapGo.SetActive(true);
+        EngineHost.RunSeconds(0.5f);
+        Assert.Equal(0, Future(content));
+        mapGo.SetActive(false);
+        Set(game, "_currentMission", new Mission { Type = GameMgr.MISSION_TYPE.MOBILITY });
+        game.TargetLine = line4;
+        mapGo.SetActive(true);
+        EngineHost.RunSeconds(0.5f);
         NoErrors();
     }
 }

@@ -197,6 +197,10 @@ public class MissionTests : GameTest
         Assert.False(panel.activeSelf || back.gameObject.activeSelf);
         UIHelper.Instance.ReadText(new IntStringKeyPair(18, "Alsacia"), UIHelper.TEXT_TYPE.ST);
         Assert.True(AudioController.IsPlaying("st_018"));
+        UIHelper.Instance.ReadCompoundText(gm.CurrentMissionObjective.Instructions[0], UIHelper.TEXT_TYPE.INS);
+        Assert.False(AudioController.IsPlaying("st_018"));
+        UIHelper.Instance.ReadText(new IntStringKeyPair(19, "La Almudena"), UIHelper.TEXT_TYPE.ST);
+        Assert.False(AudioController.IsPlaying("exp_01_ins_00_01"));
         NoErrors();
     }
 
@@ -240,6 +244,30 @@ public class MissionTests : GameTest
         UIHelper.Instance.AskForHelp();
         Assert.Equal("Espera el tren detrás de la línea", back.text);
         Assert.True(AudioController.IsPlaying("mob_01_step_01_00"));
+        NoErrors();
+    }
+
+    [Fact]
+    public void ReadingKeepsItsListTypeDelaysAndHints()
+    {
+        Level(0);
+        Play(M(1, T.EXPLORATION));
+        UIHelper.Instance.AskForHelp();
+        Play(M(1, T.EXPLORATION));
+        UIHelper.Instance.AskForHelp();
+        Assert.Equal("Las máquinas de billetes están junto a la entrada.", back.text);
+        Play(M(1, T.LOGIC));
+        gm.CurrentMissionObjective.PlayingMinigame = true;
+        UIHelper.Instance.AskForHelp();
+        EngineHost.RunSeconds(5.1f);
+        Assert.Equal(steps[1].text, back.text);
+        UIHelper.Instance.ShowTextBox(new IntStringKeyPair(0, "Hola amigos"), UIHelper.TEXT_TYPE.NF);
+        EngineHost.RunSeconds(Seek + 0.1f);
+        Assert.True(AudioController.IsPlaying("log_01_nf_00"));
+        Set(UIHelper.Instance, "_charDelay", 0.1f);
+        UIHelper.Instance.ReadText(new IntStringKeyPair(0, "Hola amigos"), UIHelper.TEXT_TYPE.NF);
+        EngineHost.RunSeconds(0.25f);
+        Assert.InRange(colored.text.Length, 2, 4);
         NoErrors();
     }
 
