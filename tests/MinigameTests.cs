@@ -120,6 +120,22 @@ public class MinigameTests : GameTest
     }
 
     [Fact]
+    public void JigsawTiltedPieceTurnedAwayAndBackSnaps()
+    {
+        GameObject[] p;
+        Jigsaw(true, out p);
+        p[0].transform.rotation = Quaternion.Euler(0, 0, -10);
+        EngineHost.RunFrame();
+        DragPiece(p[0], Anchored(p[0]));
+        Button left = _left.GetComponent<Button>(), right = _right.GetComponent<Button>();
+        for (int i = 0; i < 4 && Mathf.Round(p[0].transform.eulerAngles.z) != 350; i++) right.onClick.Invoke();
+        left.onClick.Invoke();
+        right.onClick.Invoke();
+        DragPiece(p[0], new Vector2(200, 100));
+        Assert.True(Anchored(p[0]) == new Vector2(200, 100));
+    }
+
+    [Fact]
     public void PuzzlePiecesSnapToTheirPlacesAndTheLastClosesIt()
     {
         List<GameObject> pieces = new List<GameObject>(), anchors = new List<GameObject>();
@@ -148,6 +164,9 @@ public class MinigameTests : GameTest
         puzzle.Drag(pieces[0]);
         puzzle.Release(pieces[0]);
         Assert.Equal(new Vector3(100, 100, 0), pieces[0].transform.position);
+        Assert.Equal("1 / 2", score.text);
+        puzzle.Press(pieces[0]);
+        puzzle.Release(pieces[0]);
         Assert.Equal("1 / 2", score.text);
         puzzle.Press(pieces[1]);
         EngineHost.SetMousePosition(new Vector3(300, 100, 0));
@@ -302,13 +321,13 @@ public class MinigameTests : GameTest
     [Fact]
     public void SnackMachineLeavesOneFreeCellPerRow()
     {
-        List<List<GameObject>> rows = new List<List<GameObject>>();
-        for (int r = 0; r < 3; r++) rows.Add(Enumerable.Range(0, 4).Select(c => new GameObject("Cell" + r + c)).ToList());
+        List<SnackMachineMg.CellRow> rows = new List<SnackMachineMg.CellRow>();
+        for (int r = 0; r < 3; r++) rows.Add(new SnackMachineMg.CellRow { Cells = Enumerable.Range(0, 4).Select(c => new GameObject("Cell" + r + c)).ToList() });
         SnackMachineMg machine = Build<SnackMachineMg>("Snacks", "_cellMatrix", rows, "_minFreeCellsRatio", 0.5f, "_maxFreeCellsRatio", 0.5f);
         EngineHost.RunFrame();
         List<GameObject> free = Get<List<GameObject>>(machine, "_freeCellList");
         Assert.Equal(3, free.Count);
-        for (int r = 0; r < 3; r++) Assert.Contains(free[r], rows[r]);
+        for (int r = 0; r < 3; r++) Assert.Contains(free[r], rows[r].Cells);
         Assert.Equal(3, Get<int>(machine, "_freeCellsToSpawn"));
     }
 

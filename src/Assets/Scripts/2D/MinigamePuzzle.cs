@@ -103,7 +103,7 @@ public class MinigamePuzzle : MonoBehaviour
 
                 if (distance <= _snapRadius) // dentro del radio de snapeo
                 {
-                    if (data.InitialRotation == Piece.transform.rotation.eulerAngles) // dentro del radio de snapeo y rotación correcta
+                    if (Mathf.Abs(Quaternion.Dot(Quaternion.Euler(data.InitialRotation), Piece.transform.rotation)) > 0.9999f) // dentro del radio de snapeo y rotación correcta (misma orientación aunque los ángulos difieran en 360 o en decimales)
                     {
                         correctPosition = data.InitialPosition;
                         return 0;
@@ -348,7 +348,7 @@ public class MinigamePuzzle : MonoBehaviour
             // Se añade la rotación
             if(_rotationAvaiable)
             {
-                rotation = Random.Range(0, 3);
+                rotation = Random.Range(0, 4);
                 go.transform.Rotate(axis, 90 * rotation);
             }
 

@@ -295,7 +295,7 @@ public class Pass : MonoBehaviour
         //como el primer numero se guarda como cero, le restamos uno de forma que tenemos el 
         //ultimo numero posible y Random nos genera un numero de la forma 0-max
         int max = ((int)Mathf.Pow(10, _passLength)) - 1;
-        int randomN = Random.Range(0, max);
+        int randomN = Random.Range(0, max + 1);
 
         _pass = randomN.ToString();
 

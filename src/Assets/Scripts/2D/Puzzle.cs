@@ -25,12 +25,14 @@ public class Puzzle : MonoBehaviour
     private List<Vector3> _shuffledPositions;
     private GameObject _currentPiece;
     private int _piecesCounter;
+    private List<GameObject> _placedPiecesList;
     private Vector2 _lastPos;
 
     // Use this for initialization
     void Start()
     {
         _piecesCounter = 0;
+        _placedPiecesList = new List<GameObject>();
         _scoreText.text = _piecesCounter.ToString() + " / " + _piecesList.Count;
         SaveStartPositions();
         ShufflePieces();
@@ -60,7 +62,7 @@ public class Puzzle : MonoBehaviour
         Debug.Log("Press");
 
 
-        if (_piecesList.Find(e => e == go) != null)
+        if (_piecesList.Find(e => e == go) != null && !_placedPiecesList.Contains(go))
         {
             _currentPiece = go;
             _lastPos = go.transform.position;
@@ -157,6 +159,7 @@ public class Puzzle : MonoBehaviour
                     {
                         _currentPiece.transform.position = _resultPositionList[piecePosition];
                         _piecesCounter++;
+                        _placedPiecesList.Add(_currentPiece);
                         _scoreText.text = _piecesCounter.ToString() + " / " + _piecesList.Count;
                         res = true;
                     }

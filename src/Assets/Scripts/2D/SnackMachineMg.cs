@@ -16,8 +16,15 @@ public class SnackMachineMg : MonoBehaviour
 
 	STATE _state;
 
+	// Unity no serializa listas anidadas: cada fila de la matriz va en una clase serializable
+	[System.Serializable]
+	public class CellRow
+	{
+		public List<GameObject> Cells;
+	}
+
     [SerializeField]
-    private List<List<GameObject>> _cellMatrix;
+    private List<CellRow> _cellMatrix;
 	[SerializeField]
 	private float _minFreeCellsRatio;
 	[SerializeField]
@@ -51,7 +58,7 @@ public class SnackMachineMg : MonoBehaviour
 
 		for (int i = 0; i < _cellMatrix.Count; ++i)
 		{
-			numberOfCells += _cellMatrix[i].Count;
+			numberOfCells += _cellMatrix[i].Cells.Count;
 		}
 
 		_freeCellsToSpawn = Mathf.RoundToInt(ratio * numberOfCells);
@@ -61,8 +68,8 @@ public class SnackMachineMg : MonoBehaviour
         // Guardamos en una lista las celdas que estarán libres
         for (int i = 0; i < _cellMatrix.Count; i++)
         {
-            cellToSubtract = Random.Range(0, _cellMatrix[i].Count);
-            _freeCellList.Add(_cellMatrix[i][cellToSubtract]);
+            cellToSubtract = Random.Range(0, _cellMatrix[i].Cells.Count);
+            _freeCellList.Add(_cellMatrix[i].Cells[cellToSubtract]);
             _freeCellsToSpawn--;
         }
     }

@@ -38,13 +38,13 @@ public class ShuffleBag
 	/// </summary>
 	public void Shuffle()
 	{
-		System.Random random = new System.Random();
+		// Random del motor: un System.Random nuevo en cada llamada se siembra con el reloj y repite el orden
 		int n = _elements.Count;
 
 		while (n > 1)
 		{
 			n--;
-			int k = random.Next(n + 1);
+			int k = Random.Range(0, n + 1);
 			int tmp = _elements[k];
 			_elements[k] = _elements[n];
 			_elements[n] = tmp;
