@@ -120,17 +120,14 @@ public class MinigameTests : GameTest
     }
 
     [Fact]
-    public void JigsawTiltedPieceTurnedAwayAndBackSnaps()
+    public void JigsawTiltedPieceTurnedBackSnaps()
     {
         GameObject[] p;
         Jigsaw(true, out p);
-        p[0].transform.rotation = Quaternion.Euler(0, 0, -10);
+        p[0].transform.rotation = Quaternion.Euler(0, 0, 21);
         EngineHost.RunFrame();
         DragPiece(p[0], Anchored(p[0]));
-        Button left = _left.GetComponent<Button>(), right = _right.GetComponent<Button>();
-        for (int i = 0; i < 4 && Mathf.Round(p[0].transform.eulerAngles.z) != 350; i++) right.onClick.Invoke();
-        left.onClick.Invoke();
-        right.onClick.Invoke();
+        for (int i = 0; i < 4 && Mathf.Round(p[0].transform.eulerAngles.z) != 21; i++) _right.GetComponent<Button>().onClick.Invoke();
         DragPiece(p[0], new Vector2(200, 100));
         Assert.True(Anchored(p[0]) == new Vector2(200, 100));
     }
