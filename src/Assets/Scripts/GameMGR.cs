@@ -98,6 +98,9 @@ public class GameMgr : MonoBehaviour {
   void Awake() {
     if (Instance == null) {
       Instance = this;
+    } else if (Instance != this) {
+      Destroy(gameObject);
+      return;
     }
     DontDestroyOnLoad(gameObject);
     _read = _baseLevelLoaded = false;
@@ -463,6 +466,7 @@ public class GameMgr : MonoBehaviour {
     }
     if (_anchorSpots.Count == 0) {
       Debug.LogError("No elements after filtering");
+      return;
     }
     _objectSpawnPoint = _anchorSpots[Random.Range(0, _anchorSpots.Count)];
     GameObject missionObject = (GameObject)Instantiate(_currentMissionObject, _objectSpawnPoint.transform.position, _objectSpawnPoint.transform.rotation);
@@ -886,6 +890,7 @@ public class GameMgr : MonoBehaviour {
       }
       break;
     }
+    textReader.Close();
   }
 
   private void LoadPlayerAvatar() {

@@ -16,9 +16,8 @@ public class AudioMgr : MonoBehaviour {
             }
             else if ( Instance != this )
             {
-                  GameObject temp = Instance.gameObject;
-                  Instance = this;
-                  Destroy( temp );
+                  Destroy( gameObject );
+                  return;
             }
       }
 

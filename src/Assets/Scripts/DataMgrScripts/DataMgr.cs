@@ -18,9 +18,8 @@ public class DataMgr : MonoBehaviour
         }
         else if (Instance != this)
         {
-            GameObject g = Instance.gameObject;
-            Instance = this;
-            Destroy(g);
+            Destroy(gameObject);
+            return;
         }
 
         if (!File.Exists(Application.persistentDataPath + "\\SavedData.xml"))
