@@ -142,4 +142,18 @@ public class MenuTests : GameTest
         Assert.True(menu == null);
         Assert.NotNull(GameObject.Find("Station"));
     }
+
+    [Fact]
+    public void BackInTheMenuOneGameMgrHandlesEachLevel()
+    {
+        EngineHost.RegisterScene(1, "Sc_MainMenu", () => BuildGameMgr());
+        EngineHost.RegisterScene(2, "Sc_CharacterCustomization", () => new GameObject("Customization"));
+        GameMgr kept = BuildGameMgr();
+        EngineHost.LoadScene(1);
+        EngineHost.LoadScene(2);
+        Assert.True(GameMgr.Instance == kept && kept != null);
+        Assert.Single(Object.FindObjectsOfType<GameMgr>());
+        Assert.Single(EngineHost.Log, l => l.Contains("Level loaded: 2"));
+        NoErrors();
+    }
 }

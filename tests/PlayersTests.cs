@@ -98,4 +98,19 @@ public class PlayersTests : GameTest
         Assert.Equal("Ana García", GameMgr.Instance.CurrentPlayer.Name);
         Assert.Equal(2, Application.loadedLevel);
     }
+
+    [Fact]
+    public void BackInTheMenuTheKeptSaveManagerStays()
+    {
+        MainMenu();
+        EngineHost.RegisterScene(1, "Sc_MainMenu", () => Build<DataMgr>("DataMgr"));
+        DataMgr kept = DataMgr.Instance;
+        kept.load();
+        EngineHost.LoadScene(1);
+        EngineHost.LoadScene(2);
+        Assert.True(DataMgr.Instance == kept && kept != null);
+        Assert.NotNull(DataMgr.Instance.Data);
+        Assert.Single(Object.FindObjectsOfType<DataMgr>());
+        NoErrors();
+    }
 }
