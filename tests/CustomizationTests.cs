@@ -238,6 +238,19 @@ public class CustomizationTests : GameTest
     }
 
     [Fact]
+    public void ASecondCustomizationScreenKeepsItsManagerPastTheNextLoad()
+    {
+        Menu();
+        EngineHost.RegisterScene(3, "Sc_Base", () => new GameObject("Base"));
+        Customization();
+        EngineHost.RunFrame();
+        Customization();
+        Application.LoadLevel(3);
+        EngineHost.RunFrame();
+        Assert.True(CustomizationMgr.Instance != null);
+    }
+
+    [Fact]
     public void SavedGamesListThePlayersGamesOrOpenTheLogin()
     {
         WriteSave();

@@ -39,6 +39,7 @@ public class CustomizationMgr : MonoBehaviour
         {
             GameObject g = Instance.gameObject;
             Instance = this;
+            DontDestroyOnLoad(this.gameObject);
             Destroy(g);
         }
     }
