@@ -127,7 +127,6 @@ public class TrainDoor : MonoBehaviour {
 
     public void TriggerDoor()
     {
-        _timer = 0.0f;
         if (_state == STATE.IDLE || _state == STATE.CLOSED)
         {
             OpenDoor();
@@ -143,6 +142,7 @@ public class TrainDoor : MonoBehaviour {
         if (_state == STATE.IDLE || _state == STATE.CLOSED)
         {
             _state = STATE.FORWARD;
+            _timer = 0.0f;
             _initPos = transform.position;
             _endPos = transform.position + _zOffset * this.transform.forward;
             _attachedDoor.OpenDoor();
@@ -154,6 +154,7 @@ public class TrainDoor : MonoBehaviour {
         {
             Debug.Log("Close door!");
             _state = STATE.LR_CLOSING;
+            _timer = 0.0f;
             _initPos = transform.position;
             _endPos = (_doorType == DOOR_TYPE.LEFT ? (this.transform.position - _xOffset * this.transform.right) : (this.transform.position + _xOffset * this.transform.right));
             _attachedDoor.CloseDoor();

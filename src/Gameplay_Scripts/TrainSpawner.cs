@@ -99,6 +99,7 @@ public class TrainSpawner : MonoBehaviour {
         {
             GameMgr.Instance.Train = (GameObject)Instantiate(Resources.Load("Tr_Train"), _trainSpawnTransform.position, _trainSpawnTransform.rotation);
         }
+        _train = GameMgr.Instance.Train;
         collider.enabled = false;
 
         _currentTime = 0.0f;

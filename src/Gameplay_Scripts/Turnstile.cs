@@ -114,13 +114,13 @@ public class Turnstile : MonoBehaviour
             }
 
             UIHelper.Instance.DisableTicketFeedback();
-        }
 
-        if (CurrentSelectTurnstile == this.gameObject)
-        {
-            CurrentSelectTurnstile = null;
+            if (CurrentSelectTurnstile == this.gameObject)
+            {
+                CurrentSelectTurnstile = null;
+            }
+            Close();
         }
-        Close();
     }
 
     public void Open()
@@ -137,8 +137,8 @@ public class Turnstile : MonoBehaviour
         {
             _leftDoorStartPos = _leftDoor.transform.localPosition;
             _rightDoorStartPos = _rightDoor.transform.localPosition;
-            _leftDoorEndPos = _leftDoorStartPos - this.transform.right * _doorsOffset;
-            _rightDoorEndPos = _rightDoorStartPos + this.transform.right * _doorsOffset;
+            _leftDoorEndPos = _leftDoorStartPos - Vector3.right * _doorsOffset;
+            _rightDoorEndPos = _rightDoorStartPos + Vector3.right * _doorsOffset;
 
             UIHelper.Instance.DisableTicketFeedback();
             if (_actionSpriteObj.activeSelf)
@@ -155,7 +155,7 @@ public class Turnstile : MonoBehaviour
     public void Close()
     {
 
-        if (_closingDoors)
+        if (_closingDoors || (!_openingDoors && _blockingCollider.activeSelf))
             return;
 
         if (_openingDoors)
@@ -166,8 +166,8 @@ public class Turnstile : MonoBehaviour
         {
             _leftDoorStartPos = _leftDoor.transform.localPosition;
             _rightDoorStartPos = _rightDoor.transform.localPosition;
-            _leftDoorEndPos = _leftDoorStartPos + this.transform.right * _doorsOffset;
-            _rightDoorEndPos = _rightDoorStartPos - this.transform.right * _doorsOffset;
+            _leftDoorEndPos = _leftDoorStartPos + Vector3.right * _doorsOffset;
+            _rightDoorEndPos = _rightDoorStartPos - Vector3.right * _doorsOffset;
 
             _light.sprite = _closeTexture;
             _closingDoors = true;

@@ -139,6 +139,7 @@ public class GameTrain : MonoBehaviour {
 
 	List<NavMeshAgent> _npcSitList;
 	List<NavMeshAgent> _npcStandList;
+	Dictionary<NavMeshAgent, Transform> _npcSpots;
 
 	void Awake()
 	{
@@ -156,6 +157,7 @@ public class GameTrain : MonoBehaviour {
 
 		_npcSitList = new List<NavMeshAgent>();
 		_npcStandList = new List<NavMeshAgent>();
+		_npcSpots = new Dictionary<NavMeshAgent, Transform>();
 	}
 	
 	// Update is called once per frame
@@ -239,8 +241,10 @@ public class GameTrain : MonoBehaviour {
 						_doorsTriggered = false;
 						foreach(TrainDoor door in _leftSideLeftDoors)
 						{
-							door.GetComponentInChildren<ParticleSystem>().Stop();
-							door.AttachedDoor.GetComponentInChildren<ParticleSystem>().Stop();
+							if(door.GetComponentInChildren<ParticleSystem>() != null)
+								door.GetComponentInChildren<ParticleSystem>().Stop();
+							if(door.AttachedDoor.GetComponentInChildren<ParticleSystem>() != null)
+								door.AttachedDoor.GetComponentInChildren<ParticleSystem>().Stop();
 						}
 
 
@@ -297,6 +301,7 @@ public class GameTrain : MonoBehaviour {
 						_state = STATE.ENTERING_ST;
 						Debug.Log("TRAVELLING -> ENTERING");
 						_currentTime = 0;
+						_enteringAdviceTime = Random.Range(_minEnteringTime, _maxEnteringTime);
 						GetTrainPosition();
 						if(_stopPos.position.x == _startPos.position.x)
 						{
@@ -323,6 +328,7 @@ public class GameTrain : MonoBehaviour {
 				}break;
 			case STATE.ENTERING_ST:
 				{
+					_currentTime += Time.deltaTime;
 					_tunnel.GetComponentInChildren<Renderer>().sharedMaterial.mainTextureOffset += Vector2.right * _planeSpeedK;
 
 					if(_currentTime >= _enteringAdviceTime)
@@ -633,6 +639,7 @@ public class GameTrain : MonoBehaviour {
 			spotIndex = Random.Range(0, _availableSitList.Count);
 			npc.Move(_availableSitList[spotIndex].transform.position);
 			_npcSitList.Add(npc.GetComponent<NavMeshAgent>());
+			_npcSpots[npc.GetComponent<NavMeshAgent>()] = _availableSitList[spotIndex];
 			_availableSitList.RemoveAt(spotIndex);
 		}
 		else if(_availableStandPointList.Count > 0)
@@ -640,6 +647,7 @@ public class GameTrain : MonoBehaviour {
 			spotIndex = Random.Range(0, _availableStandPointList.Count);
 			npc.Move(_availableStandPointList[spotIndex].transform.position);
 			_npcStandList.Add(npc.GetComponent<NavMeshAgent>());
+			_npcSpots[npc.GetComponent<NavMeshAgent>()] = _availableStandPointList[spotIndex];
 			_availableStandPointList.RemoveAt(spotIndex);
 		}
 	}
@@ -653,6 +661,7 @@ public class GameTrain : MonoBehaviour {
 		{
 			spawnIndex = Random.Range(0, NPCMgr.Instance.NpcSpawnEntry.Length);
 			agent.SetDestination(NPCMgr.Instance.NpcSpawnEntry[spawnIndex].transform.position);
+			_availableStandPointList.Add(_npcSpots[agent]);
 		}
 
 		_npcStandList.Clear();
@@ -663,6 +672,7 @@ public class GameTrain : MonoBehaviour {
 		{
 			spawnIndex = Random.Range(0, NPCMgr.Instance.NpcSpawnEntry.Length);
 			_npcSitList[i].SetDestination(NPCMgr.Instance.NpcSpawnEntry[spawnIndex].transform.position);
+			_availableSitList.Add(_npcSpots[_npcSitList[i]]);
 		}
 
 		_npcSitList.RemoveRange(randomCount, _npcSitList.Count - randomCount);
