@@ -252,6 +252,42 @@ public class TrainTests : GameTest
     }
 
     [Fact]
+    public void RotatedTurnstileStaysShutWhenLeftAndOpensSideways()
+    {
+        Station();
+        Turnstile t = Gate();
+        t.transform.rotation = Quaternion.Euler(0, 90, 0);
+        Transform left = Get<GameObject>(t, "_leftDoor").transform;
+        Step(t);
+        Step(t, false);
+        Run(1.1f);
+        Near(Vector3.zero, left.localPosition);
+        Step(t);
+        GameMgr.Instance.OpenTurnstile();
+        Run(1.1f);
+        Near(V(-0.5f, 0, 0), left.localPosition);
+    }
+
+    [Fact]
+    public void SomeoneElseLeavingTheTurnstileKeepsItForThePlayer()
+    {
+        Station();
+        Turnstile t = Gate();
+        Step(t);
+        GameObject npc = new GameObject("Npc");
+        npc.AddComponent<NavMeshAgent>();
+        npc.AddComponent<BoxCollider>();
+        npc.transform.position = t.transform.position;
+        EngineHost.RunFrame();
+        npc.transform.position = Hall;
+        EngineHost.RunFrame();
+        Tap();
+        Drag(t.gameObject, S.InProgress, 60, 0);
+        Assert.Same(_open, t.GetComponentInChildren<SpriteRenderer>().sprite);
+        NoErrors();
+    }
+
+    [Fact]
     public void TappedTicketFollowsTheDragAndGoesBack()
     {
         Station();
@@ -296,6 +332,29 @@ public class TrainTests : GameTest
         Spawn(sp);
         Assert.Same(root, GameMgr.Instance.Train);
         Near(V(0, 0, -20), root.transform.position);
+        NoErrors();
+    }
+
+    [Fact]
+    public void NpcsComingLateBoardTheNextTrainInFreedSpots()
+    {
+        Station();
+        Crowd();
+        TrainAsset();
+        TrainSpawner sp = Level();
+        GameTrain train = Spawn(sp);
+        Set(train, "_availableSitList", new List<Transform>());
+        train.MoveNpcInsideTrain(Npc("Rider").GetComponent<NonPlayableCharacter>());
+        Step(sp, false);
+        Run(5.5f);
+        NavMeshAgent late = Npc("Late");
+        late.transform.position = V(3, 0, 0);
+        EngineHost.RunFrame();
+        train.StartCoroutine(train.CallTrain(0f));
+        Run(2.5f);
+        Near(train.transform.Find("Door0/Handle/Raly").position, late.destination);
+        train.MoveNpcInsideTrain(late.GetComponent<NonPlayableCharacter>());
+        Near(train.transform.Find("Stand").position, late.destination);
         NoErrors();
     }
 
@@ -361,6 +420,7 @@ public class TrainTests : GameTest
         Set(gm, "_baseLevelLoaded", true, "_currentMissionObject", key);
         EngineHost.RegisterScene(5, "L1_BASIC_00", () => Level());
         GameTrain train = Spawn(sp);
+        Object.Destroy(train.transform.Find("Door1/Signal").gameObject);
         GameObject edge = train.transform.Find("Edge").gameObject;
         Step(train.GetComponentInChildren<TrainPlayerDetector>());
         Run(4f);
