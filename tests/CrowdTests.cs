@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-// Issue 7: NPC crowd, walking NPCs and their interactions, train passengers and the security guard.
+// NPC crowd, walking NPCs and their interactions, train passengers and the security guard.
 public class CrowdTests : GameTest
 {
     const NPCBehaviour.NPCState Walk = NPCBehaviour.NPCState.Walk, Talk = NPCBehaviour.NPCState.Talk;

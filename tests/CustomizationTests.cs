@@ -7,7 +7,7 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 3: avatar customization, new game and saved games.
+// Avatar customization, new game and saved games.
 public class CustomizationTests : GameTest
 {
     static readonly string[] Parts = { "Hair", "Head", "Torso", "Legs", "Feet" };

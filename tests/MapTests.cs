@@ -6,7 +6,7 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 8: the metro map, routes, level loading, signs and the two maps.
+// The metro map, routes, level loading, signs and the two maps.
 public class MapTests : GameTest
 {
     static GameMgr Game()

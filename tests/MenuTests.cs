@@ -5,7 +5,7 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 5: the menus' buttons, the splash, the credits, keyboard navigation and the objects kept between levels.
+// The menus' buttons, the splash, the credits, keyboard navigation and the objects kept between levels.
 public class MenuTests : GameTest
 {
     static GameObject Btn(string name, bool interactable, GameObject parent = null)

@@ -5,7 +5,7 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 12: the minigames (jigsaw, drag-and-drop puzzle, password games, snack machine, shuffle bag) as their canvases run them.
+// The minigames (jigsaw, drag-and-drop puzzle, password games, snack machine, shuffle bag) as their canvases run them.
 public class MinigameTests : GameTest
 {
     GameObject _left, _right, _start, _help, _holder, _wrong;

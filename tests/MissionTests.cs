@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 using T = GameMgr.MISSION_TYPE;
 
-// Issue 6: missions: generation, texts, help, reward, next and final mission.
+// Missions: generation, texts, help, reward, next and final mission.
 public class MissionTests : GameTest
 {
     const float Delay = 1f, Seek = 0.5f;

@@ -7,7 +7,7 @@ using static UnityEngine.StandIn.EngineHost;
 using AT = InteractiveObj.ACTION_TYPE;
 using IT = InteractiveObj.I_TYPE;
 
-// Issue 9: player movement, interactive objects, camera and dialogues, run as the station level runs them.
+// Player movement, interactive objects, camera and dialogues, run as the station level runs them.
 public class PlayerTests : GameTest
 {
     const int FloorLayer = 8, ObjLayer = 9;

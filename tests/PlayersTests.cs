@@ -5,7 +5,7 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 2: the save file, registering a player and logging in, in the main menu as the game runs them.
+// The save file, registering a player and logging in, in the main menu as the game runs them.
 public class PlayersTests : GameTest
 {
     string SaveFile { get { return DataPath + "\\SavedData.xml"; } }

@@ -6,7 +6,7 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 4: options, accessibility preferences and audio volumes, saved and read back as the game runs them.
+// Options, accessibility preferences and audio volumes, saved and read back as the game runs them.
 public class PreferencesTests : GameTest
 {
     static readonly Color Blue = new Color(0.1f, 0.2f, 0.7f), TextBlue = new Color(0.3f, 0.6f, 1f), Yellow = new Color(1f, 0.9f, 0.1f);

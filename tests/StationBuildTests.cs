@@ -6,7 +6,7 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 11: station building, modules tiled from their tile prefabs, tile and prop pools, wall adverts.
+// Station building, modules tiled from their tile prefabs, tile and prop pools, wall adverts.
 public class StationBuildTests : GameTest
 {
     static StationBuildData Data(int id, string name, int lineA, int lineB)

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 using S = GestureRecognitionState;
 
-// Issue 10: the turnstile with the ticket, trains, doors, boarding, travelling and the platform edge.
+// The turnstile with the ticket, trains, doors, boarding, travelling and the platform edge.
 public class TrainTests : GameTest
 {
     readonly Sprite _open = new Sprite(), _closed = new Sprite();
