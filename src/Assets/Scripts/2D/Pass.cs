@@ -112,8 +112,8 @@ public class Pass : MonoBehaviour
         for (int i = 0; i < transform.childCount; ++i)
             transform.GetChild(i).gameObject.SetActive(true);
 
-        SetPassLength(3); //Dependiendo de la dificultad la longitud del password y el tiempo varian
-        SetWaitingTime(3);
+        SetWaitingTime(3); //Dependiendo de la dificultad la longitud del password y el tiempo varian
+        SetPassLength(3);
         ClearDisplay();
         LockButtons(true);
     }
@@ -215,7 +215,7 @@ public class Pass : MonoBehaviour
 
     #region AUXILIARES
 
-    private void SetWaitingTime(int difficulty)
+    private void SetPassLength(int difficulty)
     {
         switch (difficulty)
         {
@@ -251,7 +251,7 @@ public class Pass : MonoBehaviour
         _displayText.text = _input;
     }
 
-    private void SetPassLength(int difficulty)
+    private void SetWaitingTime(int difficulty)
     {
         switch (difficulty)
         {
