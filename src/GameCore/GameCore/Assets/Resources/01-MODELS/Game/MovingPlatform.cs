@@ -14,7 +14,7 @@ public class MovingPlatform : MonoBehaviour {
     [SerializeField]
     private List<Transform> _tourPoints = new List<Transform>();
 
-    private int i;
+    private int _currentTourPoint;
     private bool _allWayUp;
 
     private Transform _father;
@@ -29,7 +29,7 @@ public class MovingPlatform : MonoBehaviour {
             _player.transform.parent = _platform.transform;
             _player.GetComponentInChildren<PlayerController>().Lock(true);
             collider.enabled = false;
-            i = 1;
+            _currentTourPoint = 1;
             _allWayUp = true;
         }
     }
@@ -38,11 +38,11 @@ public class MovingPlatform : MonoBehaviour {
     {
         if (_allWayUp)
         {
-            _platform.position = Vector3.MoveTowards(_platform.position, _tourPoints[i].position, _platformSpeed * Time.deltaTime);
-            if (Vector3.Distance(_platform.position, _tourPoints[i].position) <= _UMBRAL)
+            _platform.position = Vector3.MoveTowards(_platform.position, _tourPoints[_currentTourPoint].position, _platformSpeed * Time.deltaTime);
+            if (Vector3.Distance(_platform.position, _tourPoints[_currentTourPoint].position) <= _UMBRAL)
             {
-                i++;
-                if (i >= _tourPoints.Count)
+                _currentTourPoint++;
+                if (_currentTourPoint >= _tourPoints.Count)
                 {
                     _player.transform.parent = _father;
                     _player.GetComponentInChildren<PlayerController>().Lock(false);
